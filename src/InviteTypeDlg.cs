@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class InviteTypeDlg : MonoBehaviour
+{
+	void Start()
+	{
+	}
+
+	void Update()
+	{
+	}
+}
