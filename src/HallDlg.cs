@@ -38,6 +38,9 @@ public enum GameMode
 	LocalMulti, //本地多人
 	LocalSingle, //本地单机
 	Single,     //单机游戏
+    Online,     //联网对战
+    History,    //回放
+    Guide,      //新手引导
 }
 
 [RequireComponent(typeof(LoopScrollRect))]

@@ -17,8 +17,8 @@ namespace CatanIsland
     {
         /// <summary>
         /// Places a level-1 building. Level, owner and count change at once, but the model and the
-        /// point appear only after delayTime and the animations. In the Init state one each of
-        /// types 1 to 4 is paid first. In any other state nothing is charged.
+        /// point appear only after delayTime and the animations. In normal play (state 2) one each
+        /// of types 1 to 4 is paid first; the opening placements are free.
         /// </summary>
         private void CreateBuild(int playerSeat, int bcPosition,float delayTime,Action callBack)
         {
@@ -46,7 +46,7 @@ namespace CatanIsland
                 .AppendInterval(delayTime)
                 .onComplete = () =>
             {
-                if (gameInitState == GameInitState.Init)
+                if (gameInitState == 2)
                 {
                     audioPlayer.playSound(sound_sendResources);
                     // The four costs start 0.1s apart and all fly for 1s. The last one, starting
@@ -178,7 +178,6 @@ namespace CatanIsland
                     });
             };
         }
-        bool isDicing = false;
         /// <summary>
         /// Deducts one unit from the model and refreshes the panel before the token moves, so
         /// counts are already final while it flies. Types 1 to 5 are wood, brick, sheep, rice and
@@ -672,7 +671,7 @@ namespace CatanIsland
                 canUse = false,
             });
 
-            if (GameSettingControl.Instance().mode == GameMode.Local ||GameSettingControl.Instance().mode == GameMode.Guide)
+            if (GameSettingControl.Instance().mode == GameMode.Single ||GameSettingControl.Instance().mode == GameMode.Guide)
             {
                 SendResourceToBuild(playerSeat, 3, Btn_BuyCard.transform.position, 0);
                 SendResourceToBuild(playerSeat, 4, Btn_BuyCard.transform.position, 0.1f);

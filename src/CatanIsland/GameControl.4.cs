@@ -14,7 +14,7 @@ namespace CatanIsland
 		/// </summary>
 		/// <param name="playerSeat"></param>
 		/// <param name="cardIndex"></param>
-		private void UseCard(int playerSeat, int cardIndex, Action callBack)
+		private void UseCard(int playerSeat, int cardIndex, Action callBack = null)
 		{
 			// The card is removed from the hand before the animation, so the hand count changes at
 			// once and the index is not valid after this call.
@@ -41,81 +41,7 @@ namespace CatanIsland
 				.Join(usingCard.transform.DOScale(0.8f, 0.5f))
 			.onComplete = () =>
 			{
-				switch (cardType)
-				{
-					case 1:
-						{
-							// Runs three scripted steps 2 seconds apart. Each step plays a card,
-							// picks a target seat, transfers resources, then plays another card
-							// and repeats the same transfer.
-							DOTween.Sequence().AppendInterval(2)
-								.AppendCallback(() =>
-								{
-									UseCard(playerSeat, 4, () =>
-									{
-										// The target seat is chosen once per step and reused for
-										// both transfers in that step.
-										int targetSeat = CatanAIControl.Instance().ComputeCanPostionSeat(this);
-										TransResourceFromPlayerToPlayer(playerSeat, targetSeat, 1, 1, 3, 0.1f, () =>
-										{
-											UseCard(playerSeat, 4, () =>
-											{
-												TransResourceFromPlayerToPlayer(playerSeat, targetSeat, 1, 1, 3, 0.1f);
-											});
-										});
-									});
-								})
-								.AppendInterval(2)
-								.AppendCallback(() =>
-								{
-									UseCard(playerSeat, 3, () =>
-									{
-										int targetSeat = CatanAIControl.Instance().ComputeCanPostionSeat(this);
-										TransResourceFromPlayerToPlayer(playerSeat, targetSeat, 2, 2, 5, 0.1f, () =>
-										{
-											UseCard(playerSeat, 4, () =>
-											{
-												TransResourceFromPlayerToPlayer(playerSeat, targetSeat, 2, 2, 5, 0.1f);
-											});
-										});
-									});
-								})
-								.AppendInterval(2)
-								.AppendCallback(() =>
-								{
-									UseCard(playerSeat, 1, () =>
-									{
-										int targetSeat = CatanAIControl.Instance().ComputeCanPostionSeat(this);
-										TransResourceFromPlayerToPlayer(playerSeat, targetSeat, 3, 1, 1, 0.1f, () =>
-										{
-											UseCard(playerSeat, 4, () =>
-											{
-												TransResourceFromPlayerToPlayer(playerSeat, targetSeat, 3, 1, 1, 0.1f);
-											});
-										});
-									});
-								});
-						}; break;
-					case 2:
-						{
-							ChooseSixCards(playerSeat);
-						}; break;
-					case 3:
-						{
-							ChooseFiveCards(playerSeat);
-						}; break;
-					// In online mode this card type only shows a toast, and offline it does
-					// nothing.
-					case 4:
-						{
-							// The toast says the card cannot be used on its own.
-							if (GameSettingControl.Instance().mode == GameMode.Online)
-							{
-								ShowToast("该卡不可单独使用!");
-							}
-						}; break;
-					default: break;
-				}
+				ClickUseCard(usingCard, playerSeat, cardType, callBack);
 			};
 		}
 
@@ -420,7 +346,7 @@ namespace CatanIsland
 			playerControl.riderCountLabel.text = "侠客 " + playerControl.riderNum;
 		}
 
-		private void PlayerAddScore(int playerSeat, int score, Action callback)
+		private void PlayerAddScore(int playerSeat, int score, Action callback = null)
 		{
 			audioPlayer.playSound(sound_addScore);
 			CatanPlayerControl playerControl = playerControls[playerSeat];

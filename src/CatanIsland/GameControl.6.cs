@@ -790,7 +790,7 @@ namespace CatanIsland
             }
             controlPlayer.score = playerBean.score;
             controlPlayer.roadLength = playerBean.roadLength;
-            controlPlayer.riderNum = playerBean.usedKnight;
+            controlPlayer.riderNum = playerBean.useKnight;
             if (playerBean.cards != null)
             {
                 controlPlayer.cards = playerBean.cards;

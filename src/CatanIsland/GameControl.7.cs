@@ -178,7 +178,7 @@ namespace CatanIsland
         {
             usingCard = usingCard_;
 
-            audioPlayer.playSound(sound_useCard);
+            audioPlayer.playSound(sound_useCards);
 
             CatanPlayerControl playerControl = playerControls[playerSeat];
             playerControl.ReduceCardNum(cardType);

@@ -174,6 +174,7 @@ namespace CatanIsland
         /// </summary>
         void Start()
         {
+            mode = GameSettingControl.Instance().mode;
             switch (GameSettingControl.Instance().mode)
             {
                 case GameMode.Single:

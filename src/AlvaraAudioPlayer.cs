@@ -2,7 +2,7 @@ using UnityEngine;
 /// <summary>
 /// Plays one clip at a time and mirrors the user's mute setting onto the audio source.
 /// </summary>
-public class AlvaraSoundPlayer : MonoBehaviour {
+public class AlvaraAudioPlayer : MonoBehaviour {
 
     public AudioClip[] sounds;
     public AudioSource player;
@@ -11,7 +11,7 @@ public class AlvaraSoundPlayer : MonoBehaviour {
     private bool muteState;
 
     //播放指定的声音
-    public void PlaySound(AudioClip theClip) {
+    public void playSound(AudioClip theClip) {
         // Stops any clip already playing, so a new sound cuts off the old one instead of
         // overlapping it.
         if (player.isPlaying) {
