@@ -869,7 +869,7 @@ namespace CatanIsland
                 case 15:
                     return 10;
                 case 11:
-                    return 5;
+                    return 10;
                 case 6:
                     return 5;
                 case 2:
