@@ -1,0 +1,9 @@
+// 大厅底部栏的页面
+public enum HallPageEnum
+{
+    hall,
+    rank,
+    shop,
+    friend,
+    personal,
+}

@@ -1,0 +1,60 @@
+using System;
+
+// 网络管理：用户数据、系统配置、房间连接
+public class NetManager
+{
+    private static NetManager instance;
+    public static NetManager Instance()
+    {
+        if (instance == null)
+        {
+            instance = new NetManager();
+        }
+        return instance;
+    }
+
+    public UserData userData = new UserData();
+    public SystemConfigData systemConfigData = new SystemConfigData();
+    public NetLoudspeaker netLoudspeaker = new NetLoudspeaker();
+    public NetRecvMsg netRecvMsg = new NetRecvMsg();
+    public NetSendMsg netSendMsg = new NetSendMsg();
+
+    public bool joinRoomMode;    //从别的大厅过来，快速加入房间
+    public bool jumpMode;        //跟随进入 curRoomData 的房间
+    public bool enterRecordMode; //回到大厅后打开战绩页
+
+    public void CheckClient()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void CheckLoudspeakerClient()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void JumpIntoRoomForNormalMode(int gameId, int roomId, string password)
+    {
+        throw new NotImplementedException();
+    }
+
+    public void RecoverGame()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void RequestLeaveRoom()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void ResetAllClient()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void SendMsgByRoom(string message)
+    {
+        throw new NotImplementedException();
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+// 个人信息页
+public class PersonalDlg : MonoBehaviour
+{
+    public void OnClick_Return()
+    {
+        AudioManager.Instance().PlayBtnClick();
+        gameObject.SetActive(false);
+
+        Transform temp = GameObject.Find("Canvas").transform;
+        temp.Find("Hall").gameObject.SetActive(true);
+        temp.Find("HallBottom").gameObject.SetActive(true);
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+// 战绩页
+public class RecordInfoDlg : MonoBehaviour
+{
+    public void OnClick_Return()
+    {
+        AudioManager.Instance().PlayBtnClick();
+        gameObject.SetActive(false);
+
+        Transform temp = GameObject.Find("Canvas").transform;
+        temp.Find("Hall").gameObject.SetActive(true);
+        temp.Find("HallBottom").gameObject.SetActive(true);
+    }
+}

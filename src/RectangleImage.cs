@@ -1,0 +1,6 @@
+using UnityEngine.UI;
+
+// 矩形头像图片
+public class RectangleImage : Image
+{
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+// 设置
+public class SetupDlg : MonoBehaviour
+{
+    public void OnClick_Return()
+    {
+        AudioManager.Instance().PlayBtnClick();
+        gameObject.SetActive(false);
+    }
+}
