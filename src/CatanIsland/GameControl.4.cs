@@ -110,11 +110,8 @@ namespace CatanIsland
 		/// </summary>
 		private void SingleGamePlayersDropResources()
 		{
-			// The list is created lazily and added to here; it is not emptied in this method.
-			if (dropPlayerSeats == null)
-			{
-				dropPlayerSeats = new List<int>();
-			}
+			// Each 7 starts with an empty list.
+			dropPlayerSeats = new List<int>();
 
 			for (int i = 0; i < playerControls.Count; i++)
 			{
@@ -128,43 +125,7 @@ namespace CatanIsland
 			// With nobody discarding, the turn goes straight to placing the robber.
 			if (dropPlayerSeats.Count == 0)
 			{
-				if (turnSeat == meSeat)
-				{
-					HighlightCanRobePices(true);
-					ShowToastInfo("请点击放置强盗");
-				}
-				else
-				{
-					//AI自动放置强盗，自动选择玩家
-					int robePosition = CatanAIControl.Instance().ComputePlaceTheRobe(this, turnSeat);
-					PutRobber(robePosition, true, () =>
-					{
-						int robedSeat = CatanAIControl.Instance().ComputeRobePlayer(this, robePosition, turnSeat);
-						// -1 means no player can be robbed at that hex. The dice are hidden and
-						// the AI continues without a theft.
-						if (robedSeat == -1)
-						{
-							dice1.gameObject.SetActive(false);
-							dice2.gameObject.SetActive(false);
-
-							AIAction();
-							return;
-						}
-						CatanPlayerControl robedPlayer = playerControls[robedSeat];
-						int resourceType = ComputeRobeResource(robedPlayer);
-						if (robedSeat == meSeat)
-						{
-							ShowToast("你被抢劫了!");
-						}
-						GetResourceFromPlayer(turnSeat, robedSeat, resourceType, 0, () =>
-						{
-							dice1.gameObject.SetActive(false);
-							dice2.gameObject.SetActive(false);
-
-							AIAction();
-						});
-					});
-				}
+				SingleGamePlaceRobber();
 			}
 			else
 			{
@@ -190,6 +151,56 @@ namespace CatanIsland
 						ThePlayerDropResources(dropPlayerSeats[i], CatanAIControl.Instance().ComputeDropCards(this, dropPlayerSeats[i]));
 					}
 				}
+				// The computer seats have discarded; the robber follows at once unless the local
+				// player still chooses, and then SureChooseResources goes on to it.
+				if (!dropPlayerSeats.Contains(meSeat))
+				{
+					SingleGamePlaceRobber();
+				}
+			}
+		}
+
+		/// <summary>
+		/// 单机游戏：7点（弃牌之后）放置强盗并抢劫
+		/// </summary>
+		private void SingleGamePlaceRobber()
+		{
+			if (turnSeat == meSeat)
+			{
+				HighlightCanRobePices(true);
+				ShowToastInfo("请点击放置强盗");
+			}
+			else
+			{
+				//AI自动放置强盗，自动选择玩家
+				int robePosition = CatanAIControl.Instance().ComputePlaceTheRobe(this, turnSeat);
+				PutRobber(robePosition, true, () =>
+				{
+					int robedSeat = CatanAIControl.Instance().ComputeRobePlayer(this, robePosition, turnSeat);
+					// -1 means no player can be robbed at that hex. The dice are hidden and
+					// the AI continues without a theft.
+					if (robedSeat == -1)
+					{
+						dice1.gameObject.SetActive(false);
+						dice2.gameObject.SetActive(false);
+
+						AIAction();
+						return;
+					}
+					CatanPlayerControl robedPlayer = playerControls[robedSeat];
+					int resourceType = ComputeRobeResource(robedPlayer);
+					if (robedSeat == meSeat)
+					{
+						ShowToast("你被抢劫了!");
+					}
+					GetResourceFromPlayer(turnSeat, robedSeat, resourceType, 0, () =>
+					{
+						dice1.gameObject.SetActive(false);
+						dice2.gameObject.SetActive(false);
+
+						AIAction();
+					});
+				});
 			}
 		}
 

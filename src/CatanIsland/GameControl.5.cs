@@ -60,16 +60,13 @@ namespace CatanIsland
                                     }
                                 }
                                 // When every adjacent tile is the desert, no resources are
-                                // granted. In single mode the road is placed through
-                                // CatanAIControl and play moves to the next seat.
+                                // granted, and the player places the road as usual.
                                 if (pices.Count == 0)
                                 {                                       //没有 修建道路
                                     if (GameSettingControl.Instance().mode == GameMode.Single)
                                     {
-                                        CreateRoad(turnSeat, CatanAIControl.Instance().ComputRoadPosition(this, turnSeat), 0f, isUseCardEnd =>
-                                        {
-                                            Invoke("NextPlayerAction", 1f);
-                                        });
+                                        HighlightCanRoadLocations(true);                                   //制定位置高亮
+                                        ShowToastInfo("请点击修建道路");
                                     }
                                 }
                                 else

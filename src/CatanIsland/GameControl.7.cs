@@ -404,6 +404,7 @@ namespace CatanIsland
                                             Destroy(usingCard);
                                         }
                                         actionState = PlayerActionState.Idle;
+                                        roadCardNum = 0;
                                         AIAction();
                                     }
                                 });

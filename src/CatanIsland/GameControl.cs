@@ -735,6 +735,10 @@ namespace CatanIsland
                         NetManager.Instance().SendMsgByRoom(JsonMapper.ToJson(action));
                     }
                     ThePlayerDropResources(meSeat, choosedesources);
+                    if (GameSettingControl.Instance().mode == GameMode.Single)
+                    {
+                        SingleGamePlaceRobber();
+                    }
                     break;
                 case 2:
                     actionBeanHold.actionType = 14;

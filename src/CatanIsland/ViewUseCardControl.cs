@@ -84,7 +84,7 @@ namespace CatanIsland
                         // hidden, keeping its world position.
                         cardView.SetParent(transform,true);
                         cardView.gameObject.SetActive(false);
-                        rightCards.Add(cardView.gameObject);
+                        rightCards.Insert(0, cardView.gameObject);
                     }
                     
                 }
@@ -100,9 +100,9 @@ namespace CatanIsland
 
                     if (i == 0 && leftCards.Count > 0)
                     {
-                        var cardObj = leftCards[0];
+                        var cardObj = leftCards[leftCards.Count - 1];
                         cardObj.SetActive(true);
-                        leftCards.RemoveAt(0);
+                        leftCards.RemoveAt(leftCards.Count - 1);
                         cardObj.transform.SetParent(showCardView,false);
                         cardObj.transform.localPosition = Vector3.zero;
                         cardObj.transform.localScale = showCardScales[i];
