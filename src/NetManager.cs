@@ -1,4 +1,6 @@
 using System;
+using System.Net.Sockets;
+using System.Text;
 
 // 网络管理：用户数据、系统配置、房间连接
 public class NetManager
@@ -53,8 +55,16 @@ public class NetManager
         throw new NotImplementedException();
     }
 
+    TcpClient roomClient;   //房间服务器连接
+
+    //不在房间里（单机游戏）时不发送
     public void SendMsgByRoom(string message)
     {
-        throw new NotImplementedException();
+        if (roomClient == null || !roomClient.Connected)
+        {
+            return;
+        }
+        byte[] data = Encoding.UTF8.GetBytes(message + "\n");
+        roomClient.GetStream().Write(data, 0, data.Length);
     }
 }
