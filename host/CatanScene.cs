@@ -321,6 +321,7 @@ public static class CatanScene
         gc.RiderFlag = Flag(canvas, "RiderFlag", "最多侠客", 560, 80);
         gc.watchPosition = Node(canvas, "WatchPosition", 0, 300);
         gc.view_sendGift = Node(canvas, "SendGift", 0, 0, false);
+        gc.view_sendGift.AddComponent<GiftDlg>();
         Node(gc.view_sendGift.transform, "Panel", 0, 0);
 
         gc.guideView = Node(canvas, "Guide", 0, 0, false);
@@ -460,7 +461,7 @@ public static class CatanScene
     static GameObject ResourceButton(Transform parent, string name, string count, float x, float y, UnityAction onClick, bool active = true)
     {
         GameObject go = Node(parent, name, x, y, active);
-        go.AddComponent<Image>();
+        go.AddComponent<Image>().sprite = Blank<Sprite>(name);
         if (onClick != null)
         {
             go.AddComponent<Button>().onClick.AddListener(onClick);
