@@ -34,6 +34,12 @@ public static class HostApp
                 case "--mode": o.mode = (GameMode)Enum.Parse(typeof(GameMode), args[++i]); break;
                 case "--user": o.userFile = args[++i]; break;
                 case "--seed": o.seed = int.Parse(args[++i]); break;
+                case "--web": NetManager.webServerUrl = args[++i]; break;
+                case "--room":
+                    string[] hp = args[++i].Split(':');
+                    NetManager.roomServerHost = hp[0];
+                    NetManager.roomServerPort = int.Parse(hp[1]);
+                    break;
                 case "--map":
                     string[] kv = args[++i].Split('=');
                     Engine.HostMap[kv[0]] = kv[1];

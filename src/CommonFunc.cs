@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 // 公共函数
-public static class CommonFunc
+public static partial class CommonFunc
 {
     // 提示消息，showTime 为 0 时用默认时长
     public static void ShowMessage(string message, float showTime = 0f, Action callback = null)
@@ -40,55 +40,12 @@ public static class CommonFunc
         throw new NotImplementedException();
     }
 
-    // 广告
-    public static bool CouldPlayAdInGame(bool isDiamond)
-    {
-        throw new NotImplementedException();
-    }
-
-    public static void PlayAdsInGame(bool isDiamond, GameObject button)
-    {
-        throw new NotImplementedException();
-    }
-
     public static void PlayAdsInHall()
     {
         throw new NotImplementedException();
     }
 
     public static void ShowExchangeDiamondDlg()
-    {
-        throw new NotImplementedException();
-    }
-
-    // 聊天
-    public static string GetChatParentPathInScene()
-    {
-        throw new NotImplementedException();
-    }
-
-    public static void ShowChatDlg(string parentPath)
-    {
-        throw new NotImplementedException();
-    }
-
-    // 游戏结束与回放
-    public static void FinishGame()
-    {
-        throw new NotImplementedException();
-    }
-
-    public static bool IsInReplayMode()
-    {
-        throw new NotImplementedException();
-    }
-
-    public static void ReturnSceneFromReplay()
-    {
-        throw new NotImplementedException();
-    }
-
-    public static void RunReplayMsg(float duration)
     {
         throw new NotImplementedException();
     }

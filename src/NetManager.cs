@@ -15,6 +15,11 @@ public class NetManager
         return instance;
     }
 
+    //服务器地址（默认本机，主机程序的命令行可改）
+    public static string webServerUrl = "http://127.0.0.1:8080/";
+    public static string roomServerHost = "127.0.0.1";
+    public static int roomServerPort = 9090;
+
     public UserData userData = new UserData();
     public SystemConfigData systemConfigData = new SystemConfigData();
     public NetLoudspeaker netLoudspeaker = new NetLoudspeaker();
@@ -56,6 +61,12 @@ public class NetManager
     }
 
     TcpClient roomClient;   //房间服务器连接
+
+    //进入房间后连接房间服务器（curRoomData）
+    public void ConnectRoom()
+    {
+        throw new NotImplementedException();
+    }
 
     //不在房间里（单机游戏）时不发送
     public void SendMsgByRoom(string message)
