@@ -28,7 +28,6 @@ public static class Scenes
 
     static void BuildHall()
     {
-        Build.Camera();
-        Build.Node<Canvas>(null, "Canvas");
+        HallScene.Build();
     }
 }

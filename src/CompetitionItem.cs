@@ -99,7 +99,7 @@ public class CompetitionItem : MonoBehaviour
                     actionType = enumActionType.eWatch;
                     action.text = string.Format("赛场观战");
                 }
-
+                btnAction.interactable = true;
                 break;
             case 2:
                 if (bMineExist)

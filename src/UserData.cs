@@ -28,6 +28,7 @@ public class UserData
     public bool competitionMode;
     public int competitionGameID;
     public List<CompetitionInfo> competitionInfoList;
+    public CompetitionScores competitionScores; // 赛程页显示的分组积分
 
     public List<AchievementItemData> achievementItemDataList;
     public int adFreeGoldcount;
@@ -62,6 +63,7 @@ public class UserData
         competitionMode = false;
         competitionGameID = 0;
         competitionInfoList = new List<CompetitionInfo>();
+        competitionScores = new CompetitionScores();
         achievementItemDataList = new List<AchievementItemData>();
         adFreeGoldcount = 0;
         recentOnlineUsersList = new ArrayList();
@@ -72,6 +74,7 @@ public class UserData
         competitionMode = false;
         competitionGameID = 0;
         competitionInfoList.Clear();
+        competitionScores.raceScoreList.Clear();
     }
 
     // 成就按系列查找
