@@ -71,7 +71,8 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
 
     public List<AlvaraBasePlayerControl> playerControls;
 
-    private float timeLeft;
+    [HideInInspector]
+    public float timeLeft;
 
     [HideInInspector]
     public int turnSeat;
@@ -299,6 +300,7 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
 
     private void RefreshPlayerControl(AlvaraBasePlayerBean playerData)
     {
+        playerControls[playerData.seatNum].callBack_ClickHead = ClickPlayerCallBack;
         playerControls[playerData.seatNum].RefreshPlayerInfo(playerData);
     }
 
@@ -348,11 +350,13 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
     private void StartSingleGame()
     {
         master = CreateSingleGameMaster();
+        master.callback_SendMsg = ReceiveMessage;
         master.StartMaster(CreatePlayersData());
     }
 
     private void StartGuide()
     {
+        InitGuideData();
         guideView.SetActive(true);
         ShowGuidePage(0);
     }

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -33,7 +34,8 @@ namespace UnityEngine
      *   Exceptions                     every exception caught in a message, Invoke, coroutine, posted action or event
      *                                  listener, and every one given to Debug.LogException.
      *   Roots()                        the scene's root objects, then the DontDestroyOnLoad ones, in order.
-     * Clicks: Button.OnPointerClick, Toggle.OnPointerClick, EventTrigger.Execute(type, data) or EventTrigger.OnXxx(data).
+     * The main thread has a SynchronizationContext whose posts run at the start of the next Step.
+ * Clicks: Button.OnPointerClick, Toggle.OnPointerClick, EventTrigger.Execute(type, data) or EventTrigger.OnXxx(data).
      */
     public static class Engine
     {
@@ -83,6 +85,7 @@ namespace UnityEngine
 
         public static void Reset()
         {
+            SynchronizationContext.SetSynchronizationContext(mainContext);
             foreach (var root in roots.ToArray()) MarkDestroyed(root);
             roots.Clear();
             behaviours.Clear();
@@ -150,6 +153,14 @@ namespace UnityEngine
             lock (posted) posted.Add(a);
         }
 
+        // The main thread's context, as Unity's: a post runs at the start of the next frame.
+        sealed class MainThreadContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) { Engine.Post(() => d(state)); }
+        }
+
+        static readonly MainThreadContext mainContext = new MainThreadContext();
+
         public static void PressKey(KeyCode key)
         {
             lock (keyLock) pendingKeys.Add(key);
@@ -192,6 +203,7 @@ namespace UnityEngine
 
         public static void Step(float dt)
         {
+            SynchronizationContext.SetSynchronizationContext(mainContext);
             WaitForDownloads();
             inFrame = true;
             try
