@@ -16,6 +16,7 @@ public static class CatanScene
     static readonly string[] ResourceNames = { "Wood", "Brick", "Sheep", "Rice", "Stone" };
     static readonly string[] ResourceLabels = { "木材", "砖头", "绵羊", "稻子", "石头", "沙漠" };
     static readonly float Dx = (float)Math.Sqrt(3); // distance between hex centres in a row (hex size 1)
+    const int Gifts = 4;
 
     public static void Register()
     {
@@ -24,6 +25,25 @@ public static class CatanScene
         {
             Engine.RegisterResource("Prefabs/Catan/" + name, Engine.Prefab(name, root => root.AddComponent<SpriteRenderer>().sprite = Blank<Sprite>(name)));
         }
+        // Gifts (GiftAnimUtil flies them) and the chat dialog (CommonFunc.ShowChatDlg).
+        for (int i = 1; i <= Gifts; i++)
+        {
+            string name = "gift" + i;
+            Engine.RegisterResource("Prefabs/Gift/" + name, Engine.Prefab(name, root =>
+            {
+                root.AddComponent<RectTransform>();
+                root.AddComponent<Image>();
+                AnimGiftEffect effect = root.AddComponent<AnimGiftEffect>();
+                effect.startIcon = Blank<Sprite>(name + "Start");
+                effect.endIcon = Blank<Sprite>(name + "End");
+            }));
+        }
+        Engine.RegisterResource("Prefabs/Chat/ChatDlg", Engine.Prefab("ChatDlg", root =>
+        {
+            root.AddComponent<RectTransform>();
+            Label(root.transform, "Title", "聊天", 0, 200);
+            Button(root.transform, "Btn_Close", null, 300, 200);
+        }));
     }
 
     static void Build()
@@ -131,13 +151,15 @@ public static class CatanScene
         return new List<Vector3>(unique.Values);
     }
 
-    // A layer of clickable board pieces named by index, each with its control and an EventTrigger.
+    // A layer of clickable board pieces named by index, each with its control and an EventTrigger; on the
+    // Ignore Raycast layer (2) until the game highlights them (layer 0), as the game itself switches them.
     static Transform Pieces<T>(Transform board, string name, List<Vector3> at) where T : Component
     {
         Transform layer = Node(board, name, 0, 0).transform;
         for (int i = 0; i < at.Count; i++)
         {
             GameObject piece = Node(layer, i.ToString(), at[i].x, at[i].y);
+            piece.layer = 2;
             piece.AddComponent<T>();
             piece.AddComponent<EventTrigger>();
         }
@@ -296,7 +318,11 @@ public static class CatanScene
         gc.Btn_UseCards = Button(buttons, "Btn_UseCards", gc.Btn_UseCards_Click, 200, 0);
         gc.Btn_FinishAction = Button(buttons, "Btn_FinishAction", gc.Btn_FinishAction_Click, 300, 0);
         gc.Btn_Dice = Button(buttons, "Btn_Dice", gc.Btn_Dice_Click, 400, 0);
-        // As while another player acts: no dice, no bank, end turn shown but disabled.
+        // As while another player acts: nothing to build or buy, no dice, no bank, end turn shown but disabled.
+        gc.Btn_build.interactable = false;
+        gc.Btn_road.interactable = false;
+        gc.Btn_levelUpBuild.interactable = false;
+        gc.Btn_BuyCard.interactable = false;
         gc.Btn_Bank.interactable = false;
         gc.Btn_FinishAction.interactable = false;
         gc.Btn_Dice.interactable = false;
@@ -321,8 +347,14 @@ public static class CatanScene
         gc.RiderFlag = Flag(canvas, "RiderFlag", "最多侠客", 560, 80);
         gc.watchPosition = Node(canvas, "WatchPosition", 0, 300);
         gc.view_sendGift = Node(canvas, "SendGift", 0, 0, false);
-        gc.view_sendGift.AddComponent<GiftDlg>();
-        Node(gc.view_sendGift.transform, "Panel", 0, 0);
+        GiftDlg gift = gc.view_sendGift.AddComponent<GiftDlg>();
+        Transform giftPanel = Node(gc.view_sendGift.transform, "Panel", 0, 0).transform;
+        for (int i = 1; i <= Gifts; i++)
+        {
+            int giftid = i;
+            Button(giftPanel, "Gift" + giftid, () => gift.OnClick_Gift(giftid), (giftid - 2.5f) * 120, 0);
+        }
+        Button(giftPanel, "Btn_Close", gift.OnClick_Close, 300, 100);
 
         gc.guideView = Node(canvas, "Guide", 0, 0, false);
         string[] steps = { "点击掷骰子", "点击修路", "点击高亮的道路", "点击建造", "点击高亮的位置", "点击升级", "点击购买卡片" };

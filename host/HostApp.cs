@@ -22,6 +22,7 @@ public static class HostApp
         public GameMode mode = GameMode.Single;
         public string userFile;
         public int seed = 1;
+        public string record;   // a replay record: the room members, then the room's game messages
     }
 
     public static Options Parse(string[] args)
@@ -34,6 +35,7 @@ public static class HostApp
                 case "--mode": o.mode = (GameMode)Enum.Parse(typeof(GameMode), args[++i]); break;
                 case "--user": o.userFile = args[++i]; break;
                 case "--seed": o.seed = int.Parse(args[++i]); break;
+                case "--record": o.record = args[++i]; break;
                 case "--web": NetManager.webServerUrl = args[++i]; break;
                 case "--room":
                     string[] hp = args[++i].Split(':');
@@ -66,6 +68,11 @@ public static class HostApp
         CatanIsland.GameSettingControl.Instance().mode = o.mode;
         UnityEngine.SceneManagement.SceneManager.LoadScene(o.scene);
         Engine.Run(0.5f, FrameTime);
+        if (o.record != null)
+        {
+            CommonFunc.StartReplay(File.ReadAllText(o.record));
+            Engine.Run(0.5f, FrameTime);
+        }
     }
 
     /// <summary>Runs one command line and returns what it prints.</summary>
@@ -76,19 +83,27 @@ public static class HostApp
         {
             return "";
         }
+        // A path with spaces is quoted ("a b/c"); click and show take the rest of the line.
+        string whole = line.Trim().Substring(parts[0].Length).Trim();
+        if (whole.StartsWith("\""))
+        {
+            int end = whole.IndexOf('"', 1);
+            parts = new[] { parts[0], whole.Substring(1, end - 1), whole.Substring(end + 1).Trim() };
+            whole = parts[1];
+        }
         string arg1 = parts.Length > 1 ? parts[1] : null;
-        string rest = parts.Length > 2 ? parts[2] : null;
+        string rest = parts.Length > 2 && parts[2] != "" ? parts[2] : null;
         string result = "";
         switch (parts[0])
         {
-            case "click": result = Click(arg1); break;
+            case "click": result = Click(whole); break;
             case "call": result = Call(arg1, rest); break;
             case "type": result = Type(arg1, rest ?? ""); break;
             case "key": Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg1)); break;
             case "pause": Engine.Pause(arg1 == "1"); break;
             case "focus": Engine.Focus(arg1 == "1"); break;
             case "wait": Engine.Run(float.Parse(arg1), FrameTime); return "";
-            case "show": return Show(arg1);
+            case "show": return Show(whole == "" ? null : whole);
             case "quit": Engine.QuitRequested = true; return "";
             default: return "unknown command: " + parts[0] + "\n";
         }

@@ -510,6 +510,9 @@ namespace CatanIsland
                     break;
                 case 100:
                     RecoverBean recoverBean = JsonMapper.ToObject<RecoverBean>(messageBean.body);
+                    // A recover can arrive mid-game: the snapshot goes onto a reset board and seats.
+                    ResetSingleGame();
+                    RefreshOnlineGamePlayers();
                     RecoverGameData(recoverBean);
                     InvokeCompleteMessage(0);
                     break;
