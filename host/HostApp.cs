@@ -56,14 +56,17 @@ public static class HostApp
     {
         Engine.Reset();
         Engine.ClearRegistrations();
+        gcloud_voice.GCloudVoice.Reset();
         UnityEngine.Random.InitState(o.seed);
         Scenes.Register();
 
-        new GameObject("GlobalListener").AddComponent<GlobalListener>();
-        new GameObject("GVoiceController").AddComponent<GVoiceController>();
+        GlobalListener listener = new GameObject("GlobalListener").AddComponent<GlobalListener>();
+        GVoiceController voice = new GameObject("GVoiceController").AddComponent<GVoiceController>();
 
         string userFile = o.userFile ?? Path.Combine(AppContext.BaseDirectory, "data", "user.json");
         NetManager.Instance().userData = JsonMapper.ToObject<UserData>(File.ReadAllText(userFile));
+        voice.Setup();
+        listener.StartCoroutineForLocation();
 
         CatanIsland.GameSettingControl.Instance().mode = o.mode;
         UnityEngine.SceneManagement.SceneManager.LoadScene(o.scene);
@@ -158,6 +161,11 @@ public static class HostApp
         }
         else if (trigger != null)
         {
+            // A board piece on the Ignore Raycast layer (2) is not hit by a click.
+            if (go.layer == 2)
+            {
+                return "not clickable: " + path + "\n";
+            }
             PointerEventData data = new PointerEventData();
             foreach (EventTrigger.Entry entry in trigger.triggers)
             {
