@@ -10,6 +10,10 @@ public static class Scenes
     {
         Engine.RegisterScene("Switch", BuildSwitch);
         Engine.RegisterScene("Hall", BuildHall);
+        Engine.RegisterScene("Shop", HallScene.BuildShop);
+        Engine.RegisterScene("Login", HallScene.BuildLogin);
+        // The scene of the test asset bundle (LoadAssetBundle loads it once the bundle is loaded).
+        Engine.RegisterScene("SwitchTest", () => Build.Label(Build.Node<Canvas>(null, "Canvas").transform, "Text", "SwitchTest"));
         CatanScene.Register();
         Engine.RegisterResource("Prefabs/Stones/toast", Engine.Prefab("toast", root =>
         {

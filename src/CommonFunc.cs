@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using DG.Tweening;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using UnityEngine.UI;
 
 // 公共函数
@@ -122,13 +123,30 @@ public static partial class CommonFunc
         }
     }
 
+    // 大厅里看广告领金币：广告看完才向服务器领取
+    const string AD_HALL = "rewardedHall";
+
     public static void PlayAdsInHall()
     {
-        throw new NotImplementedException();
+        if (!Advertisement.IsReady(AD_HALL))
+        {
+            ShowMessage("暂时没有可以观看的广告，请稍后再试");
+            return;
+        }
+        ShowOptions options = new ShowOptions();
+        options.resultCallback = result =>
+        {
+            if (result == ShowResult.Finished)
+            {
+                WebSendMessage.Instance().SendAdGold();
+            }
+        };
+        Advertisement.Show(AD_HALL, options);
     }
 
+    // 钻石兑换金币的对话框（大厅 Canvas 下）
     public static void ShowExchangeDiamondDlg()
     {
-        throw new NotImplementedException();
+        GameObject.Find("Canvas").transform.Find("ExchangeDiamond").gameObject.SetActive(true);
     }
 }

@@ -265,6 +265,7 @@ public class GlobalListener : MonoBehaviour
             if (Time.realtimeSinceStartup - lastPauseRealTime > pauseTimeLimit)
             {
                 lastPauseRealTime = Time.realtimeSinceStartup;
+                HandlePauseAwake();
             }
         }
         else

@@ -65,9 +65,10 @@ public class NetManager
         }
     }
 
+    //回到前台：喇叭接着播放排队的消息
     public void CheckLoudspeakerClient()
     {
-        throw new NotImplementedException();
+        netLoudspeaker.PlayLouder();
     }
 
     //跟随好友进入他的房间（普通模式）：回到大厅，由大厅按 curRoomData 加入
@@ -89,12 +90,16 @@ public class NetManager
         SendRoomCode(ROOM_RECOVER, "playerId", userData.userid);
     }
 
-    //离开房间：告诉房间服务器，断开连接，清掉房间数据
+    //离开房间：告诉房间服务器，退出语音房间，断开连接，清掉房间数据
     public void RequestLeaveRoom()
     {
         if (userData.curRoomData.roomid > 0)
         {
             SendRoomCode(ROOM_LEAVE, "userid", userData.userid);
+        }
+        if (GVoiceController.Instance() != null)
+        {
+            GVoiceController.Instance().QuitRoom();
         }
         CloseRoom();
         userData.curRoomData = new RoomData();

@@ -47,8 +47,11 @@ public class UIRootManager
         return cached;
     }
 
+    // 确认对话框放在弹窗层（返回键先关闭弹窗）
+    public const string ConfirmDlgPrefab = "Prefabs/Common/ConfirmDlg";
+
     public void CreatConfirmDlg(string message, Action confirmCallback)
     {
-        throw new NotImplementedException();
+        ConfirmDlg.CreatSplitConfirmDlg(Resources.Load<GameObject>(ConfirmDlgPrefab), message, transPopWindow, confirmCallback);
     }
 }

@@ -31,6 +31,8 @@ public class UserData
     public CompetitionScores competitionScores; // 赛程页显示的分组积分
 
     public List<AchievementItemData> achievementItemDataList;
+    public int gold;
+    public int roomcard; // 局卡数量
     public int adFreeGoldcount;
     public ArrayList recentOnlineUsersList; // of XPRecentOnlineUserBean
 
@@ -65,6 +67,8 @@ public class UserData
         competitionInfoList = new List<CompetitionInfo>();
         competitionScores = new CompetitionScores();
         achievementItemDataList = new List<AchievementItemData>();
+        gold = 0;
+        roomcard = 0;
         adFreeGoldcount = 0;
         recentOnlineUsersList = new ArrayList();
     }

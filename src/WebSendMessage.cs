@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using LitJson;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -55,6 +56,38 @@ public class WebSendMessage
         return go != null ? go.GetComponent<T>() : null;
     }
 
+    // 当前场景 Canvas 下的对话框（隐藏的也找得到）；场景里没有时为空
+    private static T InCanvas<T>(string name) where T : Component
+    {
+        GameObject canvas = GameObject.Find("Canvas");
+        Transform t = canvas != null ? canvas.transform.Find(name) : null;
+        return t != null ? t.GetComponent<T>() : null;
+    }
+
+    private static string ErrorMessage(JsonData reply)
+    {
+        JsonData message = reply.ContainsKey("error_message") ? reply["error_message"] : null;
+        return message != null && message.IsString ? (string)message : "请求失败";
+    }
+
+    // 金币、局卡的最新数量（回复里有哪个就更新哪个）
+    private static void UpdateWealth(JsonData data)
+    {
+        UserData userData = NetManager.Instance().userData;
+        if (data.ContainsKey("gold"))
+        {
+            userData.gold = (int)data["gold"];
+        }
+        if (data.ContainsKey("roomcard"))
+        {
+            userData.roomcard = (int)data["roomcard"];
+        }
+        if (data.ContainsKey("count"))
+        {
+            userData.adFreeGoldcount = (int)data["count"];
+        }
+    }
+
     // 进入大厅时，上一个场景还没回复的请求（如登录时的账号状态检查）不再等待
     public void StopCheckUserSuspended()
     {
@@ -69,9 +102,22 @@ public class WebSendMessage
         Post("user/changeActive", form, null);
     }
 
+    // 设备的位置（GPS）
     public void SendUpdateLocationService(float latitude, float longitude, float altitude)
     {
-        throw new NotImplementedException();
+        WWWForm form = NewForm();
+        form.AddField("latitude", latitude.ToString(CultureInfo.InvariantCulture));
+        form.AddField("longitude", longitude.ToString(CultureInfo.InvariantCulture));
+        form.AddField("altitude", altitude.ToString(CultureInfo.InvariantCulture));
+        Post("user/updateLocation", form, null);
+    }
+
+    // 跟随：查询这个用户所在的房间（游戏、房间号、密码）
+    public void SendFollowAndGetUserRoomInfo(int targetUserid)
+    {
+        WWWForm form = NewForm();
+        form.AddField("targetuserid", targetUserid);
+        Post("user/getUserRoomInfo", form, GlobalListener.FollowAndGetUserRoomInfoSuccess, reply => GlobalListener.FollowAndGetUserRoomInfoFailure());
     }
 
     // 大厅与房间
@@ -110,7 +156,7 @@ public class WebSendMessage
 
     public void SendFastJoinRoomService()
     {
-        Post("room/fastJoin", NewGameForm(), EnterRoom);
+        Join("room/fastJoin", NewGameForm());
     }
 
     public void SendJoinRoomService(int roomid, string pwd)
@@ -118,14 +164,52 @@ public class WebSendMessage
         WWWForm form = NewGameForm();
         form.AddField("roomid", roomid);
         form.AddField("password", pwd);
-        Post("room/joinRoom", form, EnterRoom);
+        Join("room/joinRoom", form);
     }
 
-    // 加入成功：记下房间和成员，连上房间服务器，进入房间页
+    // 等待加入的回复时显示加载框；金币不够时（回复的 data 带 needgold）打开金币不足对话框
+    private void Join(string path, WWWForm form)
+    {
+        LoadingDlg loading = InCanvas<LoadingDlg>("LoadingDlg");
+        if (loading != null)
+        {
+            loading.gameObject.SetActive(true);
+            loading.ShowLoadingDlg(LoadingDlg.ShowType.eJoinRoom);
+        }
+        Post(path, form, data =>
+        {
+            CloseLoading(loading);
+            EnterRoom(data);
+        }, reply =>
+        {
+            CloseLoading(loading);
+            JsonData data = reply.ContainsKey("data") ? reply["data"] : null;
+            NotEnoughGoldDlg notEnoughGold = InCanvas<NotEnoughGoldDlg>("NotEnoughGold");
+            if (data != null && data.IsObject && data.ContainsKey("needgold") && notEnoughGold != null)
+            {
+                notEnoughGold.Refresh((int)data["needgold"]);
+            }
+            else
+            {
+                CommonFunc.ShowMessage(ErrorMessage(reply));
+            }
+        });
+    }
+
+    private static void CloseLoading(LoadingDlg loading)
+    {
+        if (loading != null)
+        {
+            loading.CloseLoadingDlg(LoadingDlg.ShowType.eJoinRoom);
+        }
+    }
+
+    // 加入成功：记下房间和成员，连上房间服务器和语音房间，进入房间页
     private void EnterRoom(JsonData data)
     {
         SetRoom(data);
         NetManager.Instance().ConnectRoom();
+        JoinVoice();
         HallDlg hall = Shown<HallDlg>("Canvas/Hall");
         if (hall != null)
         {
@@ -139,6 +223,19 @@ public class WebSendMessage
         UserData userData = NetManager.Instance().userData;
         userData.curRoomData = To<RoomData>(data["room"]);
         userData.roomMemberDataList = To<List<RoomMemberData>>(data["members"]);
+    }
+
+    // 语音房间以房间号为名；不在成员（座位）里的是观战，不开麦
+    private void JoinVoice()
+    {
+        GVoiceController voice = GVoiceController.Instance();
+        if (voice == null)
+        {
+            return;
+        }
+        UserData userData = NetManager.Instance().userData;
+        voice.SetWatchMode(!userData.roomMemberDataList.Exists(m => m.userid == userData.userid));
+        voice.JoinRoom(userData.curRoomData.roomid.ToString());
     }
 
     public void SendReadyService(int roomid)
@@ -160,25 +257,77 @@ public class WebSendMessage
         });
     }
 
+    // 购买商品（局卡），回复带回金币和局卡的数量
     public void SendBuyGoodsService(int goodsId, int num)
     {
-        throw new NotImplementedException();
+        WWWForm form = NewForm();
+        form.AddField("goodsid", goodsId);
+        form.AddField("num", num);
+        Post("shop/buyGoods", form, data =>
+        {
+            UpdateWealth(data);
+            CommonFunc.ShowMessage("购买成功");
+        });
     }
 
-    // 邀请
+    // 邀请：打开的邀请框（房间页上创建的）
+    private static InviteSubDlg InviteDlg()
+    {
+        return UnityEngine.Object.FindObjectOfType<InviteSubDlg>();
+    }
+
     public void SendQueryRecentOnlineUsers()
     {
-        throw new NotImplementedException();
+        Post("user/getRecentOnlineUsers", NewGameForm(), data =>
+        {
+            InviteSubDlg dlg = InviteDlg();
+            if (dlg != null)
+            {
+                dlg.QueryRecentOnlineUsersSuccess(data);
+            }
+        });
     }
 
     public void SendGangsdkGetFriendListRequest()
     {
-        throw new NotImplementedException();
+        Post("friend/getFriendList", NewForm(), data =>
+        {
+            FriendData.Instance().FriendDefaultList = To<List<FriendData.FriendBean>>(data);
+            InviteSubDlg dlg = InviteDlg();
+            if (dlg != null)
+            {
+                dlg.GangSDKGetFriendsSuccessCallback();
+            }
+        });
     }
 
+    // targetUserids: 逗号分隔的用户 id；userType: 1 好友，2 最近在线的玩家
     public void SendInviteUsers(string targetUserids, string nickname, string gameName, int roomid, string password, string title, int userType)
     {
-        throw new NotImplementedException();
+        WWWForm form = NewForm();
+        form.AddField("targetuserids", targetUserids);
+        form.AddField("nickname", nickname);
+        form.AddField("gamename", gameName);
+        form.AddField("roomid", roomid);
+        form.AddField("password", password);
+        form.AddField("title", title);
+        form.AddField("usertype", userType);
+        Post("user/inviteUsers", form, data =>
+        {
+            InviteSubDlg dlg = InviteDlg();
+            if (dlg != null)
+            {
+                dlg.InviteUserSuccess();
+            }
+        }, reply =>
+        {
+            CommonFunc.ShowMessage(ErrorMessage(reply));
+            InviteSubDlg dlg = InviteDlg();
+            if (dlg != null)
+            {
+                dlg.InviteUserFailure();
+            }
+        });
     }
 
     // 成就
@@ -252,6 +401,7 @@ public class WebSendMessage
             userData.gameid = userData.competitionGameID;
             SetRoom(data);
             NetManager.Instance().ConnectRoom();
+            JoinVoice();
             SceneManager.LoadScene("Hall");
         });
     }
@@ -306,19 +456,42 @@ public class WebSendMessage
         }
     }
 
-    // 金币
+    // 金币：今天还能免费领取的次数（金币不足对话框显示）
     public void SendAdGetCount()
     {
-        throw new NotImplementedException();
+        Post("ad/getAdCount", NewForm(), data =>
+        {
+            UpdateWealth(data);
+            NotEnoughGoldDlg dlg = Shown<NotEnoughGoldDlg>("Canvas/NotEnoughGold");
+            if (dlg != null)
+            {
+                dlg.RefreshFreeGet();
+            }
+        });
     }
 
+    // 看广告领金币之前先问服务器今天还能不能领，能领才播放广告
     public void SendAdCanGetGold()
     {
-        throw new NotImplementedException();
+        Post("ad/canGetGold", NewForm(), data => CommonFunc.PlayAdsInHall());
+    }
+
+    // 广告看完，领取广告的金币
+    public void SendAdGold()
+    {
+        Post("ad/getAdGold", NewForm(), data =>
+        {
+            UpdateWealth(data);
+            CommonFunc.ShowMessage("观看完成，获得金币");
+        });
     }
 
     public void SendGetFreeGold()
     {
-        throw new NotImplementedException();
+        Post("ad/getFreeGold", NewForm(), data =>
+        {
+            UpdateWealth(data);
+            CommonFunc.ShowMessage("领取成功");
+        });
     }
 }
