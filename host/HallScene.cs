@@ -30,7 +30,9 @@ public static class HallScene
         BuildAchievement(canvas);
         BuildPersonal(canvas);
         BuildOtherPages(canvas);
-        Make.Node(canvas, "NotificationDlg", false).tag = "popwindow";
+        GameObject notification = Make.Node(canvas, "NotificationDlg", false);
+        notification.tag = "popwindow";
+        Make.Label(notification.transform, "Title", "公告");
         BuildBuyRoomCard(canvas);
         BuildNotEnoughGold(canvas);
         BuildGameOver(canvas);

@@ -65,6 +65,7 @@ public static class HostApp
 
         string userFile = o.userFile ?? Path.Combine(AppContext.BaseDirectory, "data", "user.json");
         NetManager.Instance().userData = JsonMapper.ToObject<UserData>(File.ReadAllText(userFile));
+        NetManager.Instance().systemConfigData = JsonMapper.ToObject<SystemConfigData>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "system.json")));
         voice.Setup();
         listener.StartCoroutineForLocation();
 
@@ -259,7 +260,7 @@ public static class HostApp
 
     static void Print(StringBuilder sb, Transform t, string prefix)
     {
-        if (!t.gameObject.activeSelf)
+        if (!t.gameObject.activeInHierarchy)
         {
             return;
         }
