@@ -218,7 +218,14 @@ public class NetManager
         JsonData json = null;
         if (message.StartsWith("{"))
         {
-            json = JsonMapper.ToObject(message);
+            try
+            {
+                json = JsonMapper.ToObject(message);
+            }
+            catch (JsonException)
+            {
+                return;//不是JSON的行丢掉
+            }
         }
         if (json != null && json.ContainsKey("fromserver") && (bool)json["fromserver"] && json.ContainsKey("code"))
         {

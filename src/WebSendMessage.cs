@@ -136,16 +136,19 @@ public class WebSendMessage
         Post("race/getRaceRoomList", form, data => ShowRooms(data, page));
     }
 
-    // 第 page 页的房间替换列表中这一页及以后的房间，再请求同一页时不会重复
+    // 第 page 页的房间替换列表中这一页及以后的房间，再请求同一页时不会重复；没有这一页时列表不变
     private void ShowRooms(JsonData data, int page)
     {
         List<RoomItemData> rooms = NetManager.Instance().userData.roomItemDataList;
         int from = Math.Max(0, (page - 1) * RoomsPerPage);
-        if (rooms.Count > from)
+        if (page <= (int)data["totalPage"])
         {
-            rooms.RemoveRange(from, rooms.Count - from);
+            if (rooms.Count > from)
+            {
+                rooms.RemoveRange(from, rooms.Count - from);
+            }
+            rooms.AddRange(To<List<RoomItemData>>(data["roomList"]));
         }
-        rooms.AddRange(To<List<RoomItemData>>(data["roomList"]));
 
         HallDlg hall = Shown<HallDlg>("Canvas/Hall");
         if (hall != null)

@@ -358,6 +358,8 @@ public class CatanOnlineTests : IDisposable
         Server(202, Turn(1, 1), 0);
         Server(202, Turn(2, 1), 0.5f, now);
         Assert.Equal("等待2号玩家放置建筑", Toast());
+        // A line that is not JSON is dropped; the line that came with it is still shown.
+        tester.GetStream().Write(Encoding.UTF8.GetBytes("{oops}\n"));
         Server(202, Turn(2, 1), 0.5f, stamp);
         Assert.Equal("等待2号玩家修建道路", Toast());
 
@@ -530,9 +532,14 @@ public class CatanOnlineTests : IDisposable
     {
         EnterRoom(Me, 3);
         StartGame();
+        // Hosted and posted while this player holds no action: applied.
+        PlayerActionBean hosted = Act(0, 1, 30);
+        hosted.isRobot = hosted.hasPost = true;
+        Server(203, hosted, 1f);
+        Assert.Equal("village0(Clone)", Piece("Board/Builds/30"));
         Server(202, Turn(1, 0));
         // Hosted before the player posted: the prompt closes and the robot's settlement is shown.
-        PlayerActionBean hosted = Act(0, 1, 12);
+        hosted = Act(0, 1, 12);
         hosted.isRobot = true;
         Server(203, hosted, 1f);
         Assert.Equal("village0(Clone)", Piece("Board/Builds/12"));

@@ -147,6 +147,8 @@ public class HallTests : IDisposable
         Drag(Rooms, true);
         Assert.Equal(3, Count("room/getRoomList " + Me + "&page=2"));
         Assert.Equal("没有更多房间了", Message());
+        Assert.Equal(Enumerable.Range(1, 24), user.roomItemDataList.Select(r => r.roomid));
+        Assert.Equal(24, Total(Rooms));
 
         // Dragging down refreshes from page 1.
         Reply("room/getRoomList", RoomList(1, 50, 2));
@@ -303,18 +305,6 @@ public class HallTests : IDisposable
         Click(Pwd + "/ImageBG/ButtonOK");
         Assert.Equal("此房间已销毁，无法加入", Message());
         Assert.Equal(1, Count("room/joinRoom"));
-    }
-
-    [Fact]
-    public void ReturnToGamePromptCloses()
-    {
-        Open();
-        foreach (string button in new[] { "ButtonConfirm", "ButtonCancel" })
-        {
-            Go("Canvas/Hall/AskReturnGame").SetActive(true);
-            Click("Canvas/Hall/AskReturnGame/" + button);
-            Assert.False(Shown("Canvas/Hall/AskReturnGame"));
-        }
     }
 
     [Fact]

@@ -221,7 +221,7 @@ namespace CatanIsland
                         {
                             if (playerActionBean.hasPost)
                             {//无论是否托管数据已提交
-                                if (playerActionBean.actionType == actionBeanHold.actionType) {
+                                if (actionBeanHold != null && playerActionBean.actionType == actionBeanHold.actionType) {
                                     //需要恢复游戏数据
                                     NetManager.Instance().RecoverGame();
                                 }
