@@ -88,6 +88,10 @@ public class AlvaraGameControl : AlvaraBaseControl {
         messagesHolder = new List<string>();
     }
 
+    public bool IsMessageIdle() {
+        return currentMessageComplete && messagesHolder.Count == 0;
+    }
+
     public virtual void AsyDataForPause() {
         if(this.mode == GameMode.Online) {
             NetManager.Instance().RecoverGame();

@@ -126,7 +126,19 @@ public class ReplayRunner : MonoBehaviour
         yield return new WaitUntil(() => (control = FindObjectOfType<CatanIsland.GameControl>()) != null);
         if (index < messages.Count)
         {
-            control.ReceiveMessage(messages[index++]);
+            try
+            {
+                control.ReceiveMessage(messages[index++]);
+            }
+            catch (System.Exception)
+            {
+                //不是JSON的行
+            }
+            //游戏丢掉的行不会再要下一条：接着放
+            if (control.IsMessageIdle())
+            {
+                StartCoroutine(PlayNextMsg(0));
+            }
         }
     }
 }

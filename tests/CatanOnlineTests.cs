@@ -587,7 +587,7 @@ public class CatanOnlineTests : IDisposable
         Until(() => Toast() == "等待2号玩家放置建筑");
         Assert.Equal(GameMode.History, GameSettingControl.Instance().mode);
         Assert.Equal(new[] { "p1002", "" }, new[] { Text("Canvas/Players/1/Name"), Piece("Board/Builds/10") });
-        Assert.True(Engine.RunUntil(() => Piece("Board/Builds/10") != "", 2f, HostApp.FrameTime));
+        Assert.True(Engine.RunUntil(() => Piece("Board/Builds/10") != "", 5f, HostApp.FrameTime));
         Assert.Equal("village1(Clone)", Piece("Board/Builds/10"));
         Until(() => Shown("Canvas/GameOver"));
         Assert.Equal("10分", Text("Canvas/GameOver/Row0/ScoreBox/Score"));
@@ -596,6 +596,28 @@ public class CatanOnlineTests : IDisposable
         Assert.Equal("Hall", Engine.ActiveScene);
         Assert.False(CommonFunc.IsInReplayMode());
         Assert.Empty(NetManager.Instance().userData.roomMemberDataList);
+    }
+
+    [Fact]
+    public void ReplayPassesOverLinesTheGameDropsAndPaysTheDiceBeforeTheNextBuild()
+    {
+        List<string> record = new List<string> { JsonMapper.ToJson(Members(3)) };
+        EnterRoom(Me, 0);
+        record.Add(Server(201, Map(), 0));
+        record.Add(Server(100, Snapshot(Me, 12, 0), 0));
+        record.AddRange(new[] { "oops", "{oops}", Server(500, "", 0) });
+        record.Add(Server(203, Act(0, 11, dices: new[] { 3, 5 }), 0)); // 8: the settlement at 39 on hex 16 pays 1
+        record.Add(Server(203, Act(0, 3, 39), 0));
+        record.Add(Server(206, new GameOverBean { winnerId = 1001, playerlist = new List<GameOverPlayerBean>() }, 0));
+        NetManager.Instance().ResetAllClient();
+        string file = Path.Combine(Path.GetTempPath(), "catan-online-record.txt");
+        File.WriteAllText(file, string.Join("\n", record));
+
+        HostApp.Start(HostApp.Parse(new[] { "--user", UserFile(), "--web", server.BaseUrl, "--record", file }));
+        Assert.True(Engine.RunUntil(() => Shown("Canvas/GameOver"), 60f, HostApp.FrameTime));
+        Run(2f);
+        Assert.Equal("资源 6", Game().playerControls[0].resourceLabel.text);
+        Assert.Equal(6, Game().playerControls[0].ResourceCount);
     }
 
     [Fact]

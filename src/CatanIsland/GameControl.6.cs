@@ -11,12 +11,17 @@ namespace CatanIsland
 {
     public partial class GameControl : AlvaraGameControl
     {
+        //回放：掷骰后约3秒才按建筑分资源，下一条等分完再放
+        public override float GetHistoryDuration()
+        {
+            return 4;
+        }
 
         /// <summary>
         /// Entry point for one server message. Every path must end in exactly one
         /// InvokeCompleteMessage(0) so the next queued message can run. For map setup (201) the
-        /// call is deferred until the map animation finishes. Code 500 never calls it here and
-        /// hands off to NetManager.RecoverGame instead.
+        /// call is deferred until the map animation finishes. Code 500 calls it only in a replay,
+        /// which has no server; otherwise it hands off to NetManager.RecoverGame instead.
         /// </summary>
         public override void ReceiveAMessage(string message)
         {
@@ -517,6 +522,11 @@ namespace CatanIsland
                     InvokeCompleteMessage(0);
                     break;
                 case 500://玩家游戏中心没返回游戏
+                    if (GameSettingControl.Instance().mode == GameMode.History)
+                    {//回放没有服务器可恢复
+                        InvokeCompleteMessage(0);
+                        break;
+                    }
                     NetManager.Instance().RecoverGame();
                     break;
                 case 400:
