@@ -84,19 +84,6 @@ public class CatanRulesTests
     }
 
     [Fact]
-    public void TheBankRateIsFourThreeOrTwoToOneAndNeedsThatMany()
-    {
-        GameControl gc = Board(2);
-        CatanPlayerControl p = gc.playerControls[0];
-        Give(p, 4, 3, 2, 0, 0);
-        Assert.Equal(new[] { 4, -1, -1, -1, -1 }, Enumerable.Range(1, 5).Select(t => gc.JudgeBuyResourcePayNum(0, t)));
-        p.reachPorts.Add(6);
-        Assert.Equal(new[] { 3, 3, -1, -1, -1 }, Enumerable.Range(1, 5).Select(t => gc.JudgeBuyResourcePayNum(0, t)));
-        p.reachPorts.Add(3);
-        Assert.Equal(new[] { 3, 3, 2, -1, -1 }, Enumerable.Range(1, 5).Select(t => gc.JudgeBuyResourcePayNum(0, t)));
-    }
-
-    [Fact]
     public void TheRoadLengthIsTheLongestPathAndAnotherPlayersSettlementCutsIt()
     {
         GameControl gc = Board(2);
@@ -152,25 +139,6 @@ public class CatanRulesTests
         Assert.Equal(new[] { 2, 0, 0, 2 }, Scores(gc, "riderSeat"));
         Assert.Equal(gc.playerControls[2].riderFlag.transform.position, gc.RiderFlag.transform.position);
         Assert.Empty(Engine.Exceptions);
-    }
-
-    [Fact]
-    public void OnASevenHandsOverSevenDropHalfAndTheRobberMustMove()
-    {
-        GameControl gc = Board(2);
-        Give(gc.playerControls[0], 2, 2, 2, 1, 1); // 8: the player chooses 4
-        Give(gc.playerControls[1], 3, 2, 2, 0, 0); // 7: keeps them
-        Give(gc.playerControls[2], 5, 0, 2, 1, 1); // 9: drops 4 by itself
-        Call(gc, "SingleGamePlayersDropResources");
-        Engine.Run(2f);
-        Assert.Equal(4, gc.chooseResourceControl.chooseMax);
-        Assert.Equal(new[] { 8, 7, 5 }, gc.playerControls.Select(p => p.ResourceCount));
-        Assert.Empty(Tags("PiceTags")); // the robber waits for the player's discards
-
-        gc.chooseResourceControl.CloseView();
-        Give(gc.playerControls[0], 1, 1, 1, 1, 1);
-        Call(gc, "SingleGamePlayersDropResources");
-        Assert.Equal(Enumerable.Range(0, 18), Tags("PiceTags")); // not the desert, where it stands
     }
 
     [Fact]

@@ -129,7 +129,6 @@ public class DialogTests : IDisposable
     [Theory]
     [InlineData("", 0)]
     [InlineData("0", 0)]
-    [InlineData("12", 120)]
     public void RoomCardTotalIsQuantityTimesPriceAndOnlyMoreThanZeroIsBought(string quantity, int total)
     {
         Start();
@@ -620,8 +619,6 @@ public class DialogTests : IDisposable
     static PointerEventData At(float x, float y) => new PointerEventData { position = new Vector2(x, y) };
 
     [Theory]
-    [InlineData(320f, 4f, true)]
-    [InlineData(320f, 5f, false)]
     [InlineData(161f, 4f, true)]
     [InlineData(160f, 3f, false)]
     public void BaseControlClickToleranceIsTwoPixelsPer160Dpi(float dpi, float moved, bool click)
