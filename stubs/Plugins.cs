@@ -9,7 +9,7 @@ namespace Fabric.Crashlytics
     {
         public class Entry
         {
-            public string name, reason, stackTrace;
+            public string name, reason;
         }
 
         // Reports may come from any thread: lock the list to read it.
@@ -19,7 +19,7 @@ namespace Fabric.Crashlytics
         {
             lock (Recorded)
             {
-                Recorded.Add(new Entry { name = name, reason = reason, stackTrace = stackTraceString });
+                Recorded.Add(new Entry { name = name, reason = reason });
             }
             // Not Debug.Log: that would report itself again.
             Console.WriteLine("[Crashlytics] " + name + ": " + reason);
@@ -43,8 +43,6 @@ namespace UnityEngine.Advertisements
     // Stand-in for the Unity Ads package: ads are ready and finish at once, unless a test says otherwise.
     public enum ShowResult
     {
-        Failed,
-        Skipped,
         Finished
     }
 
@@ -57,18 +55,7 @@ namespace UnityEngine.Advertisements
     {
         public static bool Ready = true;
         public static ShowResult NextResult = ShowResult.Finished;
-        public static string GameId;
-        public static bool TestMode;
         public static readonly List<string> Shown = new List<string>();
-
-        public static bool isInitialized { get; private set; }
-
-        public static void Initialize(string gameId, bool testMode = false)
-        {
-            GameId = gameId;
-            TestMode = testMode;
-            isInitialized = true;
-        }
 
         public static bool IsReady(string placementId = null)
         {

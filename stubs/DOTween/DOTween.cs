@@ -20,7 +20,6 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Unset = 0,
         Linear = 1,
         InSine = 2,
         OutSine = 3,
@@ -47,17 +46,6 @@ namespace DG.Tweening
             var s = new Sequence();
             Register(s);
             return s;
-        }
-
-        public static int KillAll(bool complete = false)
-        {
-            var all = active.ToArray();
-            foreach (var t in all)
-            {
-                t.Kill(complete);
-            }
-            active.RemoveAll(t => t.killed);
-            return all.Length;
         }
 
         internal static void Register(Tween t)
@@ -180,7 +168,7 @@ namespace DG.Tweening
                     return p < 0.5f
                         ? 2f * p * p * ((c2 + 1f) * 2f * p - c2)
                         : 1f - 2f * q * q * ((c2 + 1f) * 2f * q - c2);
-                default: return 1f - q * q; // OutQuad, also for Unset
+                default: return 1f - q * q; // OutQuad
             }
         }
     }

@@ -57,29 +57,6 @@ namespace DG.Tweening
             }
             t.Advance(t.duration);
         }
-
-        public static void Kill(this Tween t, bool complete = false)
-        {
-            if (t == null)
-            {
-                return;
-            }
-            if (complete)
-            {
-                t.Complete();
-            }
-            t.killed = true;
-        }
-
-        public static bool IsActive(this Tween t)
-        {
-            return t != null && !t.killed && !t.completed;
-        }
-
-        public static bool IsPlaying(this Tween t)
-        {
-            return t.IsActive();
-        }
     }
 
     public static class ShortcutExtensions

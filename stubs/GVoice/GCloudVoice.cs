@@ -8,13 +8,7 @@ namespace gcloud_voice
     {
         RealTime = 0,
         Messages = 1,
-        Translation = 2,
         RSTT = 3
-    }
-
-    public enum GCloudVoiceErr
-    {
-        GCLOUD_VOICE_SUCC = 0
     }
 
     public abstract class IGCloudVoice
@@ -22,9 +16,6 @@ namespace gcloud_voice
         public enum GCloudVoiceCompleteCode
         {
             GV_ON_JOINROOM_SUCC = 1,
-            GV_ON_JOINROOM_TIMEOUT = 2,
-            GV_ON_JOINROOM_SVR_ERR = 3,
-            GV_ON_JOINROOM_UNKNOWN = 4,
             GV_ON_NET_ERR = 5,
             GV_ON_QUITROOM_SUCC = 6
         }
@@ -83,8 +74,8 @@ namespace gcloud_voice
         // What the next JoinTeamRoom answers.
         public static GCloudVoiceCompleteCode NextJoinCode = GCloudVoiceCompleteCode.GV_ON_JOINROOM_SUCC;
 
-        public bool Inited, LogEnabled, Paused, MicOpen, SpeakerOpen;
-        public string AppId, AppKey, OpenId, CurrentRoom;
+        public bool Inited, Paused, MicOpen, SpeakerOpen;
+        public string OpenId, CurrentRoom;
         public GCloudVoiceMode Mode;
         public int MemberId;
 
@@ -97,8 +88,6 @@ namespace gcloud_voice
 
         public override int SetAppInfo(string appID, string appKey, string openID)
         {
-            AppId = appID;
-            AppKey = appKey;
             OpenId = openID;
             return 0;
         }
@@ -111,7 +100,6 @@ namespace gcloud_voice
 
         public override int EnableLog(bool enable)
         {
-            LogEnabled = enable;
             return 0;
         }
 

@@ -10,7 +10,7 @@ using System.Threading;
 
 namespace GameServerStub
 {
-    public class GameServer : IDisposable
+    public class GameServer
     {
         readonly string dataDir;
         readonly List<string> log = new List<string>();
@@ -78,11 +78,6 @@ namespace GameServerStub
             }
         }
 
-        public void Dispose()
-        {
-            Stop();
-        }
-
         void WriteLog(string line)
         {
             lock (log)
@@ -99,32 +94,18 @@ namespace GameServerStub
 
         void StartHttp(int port)
         {
-            for (int attempt = 0; ; attempt++)
+            if (port == 0)
             {
-                int p = port;
-                if (p == 0)
-                {
-                    // Find a free port, release it and hope it is still free for HttpListener
-                    TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                    probe.Start();
-                    p = ((IPEndPoint)probe.LocalEndpoint).Port;
-                    probe.Stop();
-                }
-                http = new HttpListener();
-                http.Prefixes.Add("http://127.0.0.1:" + p + "/");
-                try
-                {
-                    http.Start();
-                    HttpPort = p;
-                    return;
-                }
-                catch (HttpListenerException)
-                {
-                    http.Close();
-                    if (port != 0 || attempt >= 4)
-                        throw;
-                }
+                // Find a free port, release it and hope it is still free for HttpListener
+                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
             }
+            http = new HttpListener();
+            http.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            http.Start();
+            HttpPort = port;
         }
 
         void HttpLoop()
@@ -168,14 +149,8 @@ namespace GameServerStub
             fields = WebUtility.UrlDecode(fields).Replace("\r", "\\r").Replace("\n", "\\n");
             WriteLog(fields.Length > 0 ? "HTTP " + path + " " + fields : "HTTP " + path);
 
-            string rel = path.TrimStart('/');
-            string file = Path.GetFullPath(Path.Combine(dataDir, rel));
-            if (rel.Length == 0 || Path.IsPathRooted(rel) || rel.Contains("..")
-                || !file.StartsWith(dataDir + Path.DirectorySeparatorChar, StringComparison.Ordinal))
-            {
-                Reply(ctx, 400, "application/json", Error("bad path " + path));
-            }
-            else if (File.Exists(file + ".json"))
+            string file = Path.Combine(dataDir, path.TrimStart('/'));
+            if (File.Exists(file + ".json"))
             {
                 Reply(ctx, 200, "application/json; charset=utf-8", File.ReadAllBytes(file + ".json"));
             }

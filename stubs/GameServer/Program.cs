@@ -1,5 +1,5 @@
 // Stand-in for the platform's web server and room server: the console program around GameServer (no game logic).
-// dotnet run --project stubs/GameServer -- --data DIR [--http-port 8080] [--room-port 9090] [--stdin-quit]
+// dotnet run --project stubs/GameServer -- --data DIR [--http-port 8080] [--room-port 9090]
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -13,7 +13,7 @@ namespace GameServerStub
         {
             string data = null;
             int httpPort = 8080, roomPort = 9090;
-            bool stdinQuit = false, ok = true;
+            bool ok = true;
             for (int i = 0; i < args.Length; i++)
             {
                 string next = i + 1 < args.Length ? args[i + 1] : null;
@@ -22,17 +22,16 @@ namespace GameServerStub
                     case "--data": data = next; i++; break;
                     case "--http-port": ok &= int.TryParse(next, out httpPort); i++; break;
                     case "--room-port": ok &= int.TryParse(next, out roomPort); i++; break;
-                    case "--stdin-quit": stdinQuit = true; break;
                     default: ok = false; break;
                 }
             }
             if (!ok || data == null || !Directory.Exists(data))
             {
-                Console.Error.WriteLine("usage: GameServer --data DIR [--http-port 8080] [--room-port 9090] [--stdin-quit]  (DIR must exist; port 0 = any free port)");
+                Console.Error.WriteLine("usage: GameServer --data DIR [--http-port 8080] [--room-port 9090]  (DIR must exist; port 0 = any free port)");
                 return 2;
             }
 
-            using GameServer server = new GameServer(data);
+            GameServer server = new GameServer(data);
             server.Logged += Console.WriteLine;
             try
             {
@@ -46,14 +45,10 @@ namespace GameServerStub
             Console.WriteLine("HTTP " + server.BaseUrl);
             Console.WriteLine("ROOM 127.0.0.1:" + server.RoomPort);
 
-            // Stop on Ctrl+C or SIGTERM; on the end of standard input only when asked
+            // Stop on Ctrl+C or SIGTERM
             ManualResetEventSlim quit = new ManualResetEventSlim();
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; quit.Set(); };
             using PosixSignalRegistration term = PosixSignalRegistration.Create(PosixSignal.SIGTERM, c => { c.Cancel = true; quit.Set(); });
-            if (stdinQuit)
-            {
-                new Thread(() => { while (Console.In.ReadLine() != null) { } quit.Set(); }) { IsBackground = true }.Start();
-            }
             quit.Wait();
             server.Stop();
             return 0;

@@ -85,15 +85,6 @@ namespace UnityEngine.UI
             totalCount = 0;
         }
 
-        // Re-sends the data to the cells present.
-        public void RefreshCells()
-        {
-            for (int i = 0; i < cells.Count; i++)
-            {
-                dataSource.ProvideData(cells[i], itemTypeStart + i);
-            }
-        }
-
         // Returns every cell, then fills the view with the cells from index offset on.
         public void RefillCells(int offset = 0)
         {

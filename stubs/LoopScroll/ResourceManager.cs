@@ -7,7 +7,6 @@ namespace SG
 {
     public enum PoolInflationType
     {
-        INCREMENT,
         DOUBLE
     }
 

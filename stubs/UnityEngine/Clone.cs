@@ -16,10 +16,9 @@ namespace UnityEngine
         static readonly HashSet<Type> engineTypes = new HashSet<Type>
         {
             typeof(Camera), typeof(Canvas), typeof(AudioSource), typeof(Renderer), typeof(SpriteRenderer),
-            typeof(UIBehaviour), typeof(Graphic), typeof(MaskableGraphic), typeof(Text), typeof(Image), typeof(RawImage),
-            typeof(Selectable), typeof(Button), typeof(Toggle), typeof(InputField), typeof(ScrollRect), typeof(CanvasScaler),
-            typeof(LayoutGroup), typeof(GridLayoutGroup), typeof(HorizontalOrVerticalLayoutGroup),
-            typeof(HorizontalLayoutGroup), typeof(VerticalLayoutGroup), typeof(EventTrigger), typeof(EventSystem)
+            typeof(UIBehaviour), typeof(Graphic), typeof(MaskableGraphic), typeof(Text), typeof(Image),
+            typeof(Selectable), typeof(Button), typeof(Toggle), typeof(InputField), typeof(CanvasScaler),
+            typeof(LayoutGroup), typeof(GridLayoutGroup), typeof(EventTrigger)
         };
 
         const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;

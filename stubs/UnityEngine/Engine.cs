@@ -12,8 +12,8 @@ namespace UnityEngine
     /*
      * Engine: the host program's and the tests' side of the engine stand-in.
      *   Reset()                        drops every object (no messages), invokes, coroutines, queued destroys, a pending
-     *                                  scene load, key presses, posted actions, QuitRequested, Exceptions, ActiveScene,
-     *                                  LastOpenedUrl and the Application log event handlers; time and frameCount 0,
+     *                                  scene load, key presses, posted actions, QuitRequested, Exceptions, ActiveScene
+     *                                  and the Application log event handlers; time and frameCount 0,
      *                                  timeScale 1, Random seeded with 0, Screen, platform, version and location back to
      *                                  their defaults. Registered scenes and resources are kept.
      *   ClearRegistrations()           drops the registered scenes and resources.
@@ -26,16 +26,15 @@ namespace UnityEngine
      *                                  time, 10 s at most) for WWW requests in flight, so a download ends within a frame.
      *   Run(seconds, dt), RunUntil(condition, maxSeconds, dt)   steps with a fixed dt (default 1/30 s).
      *   Post(action)                   thread-safe; the action runs at the start of the next Step.
-     *   PressKey(key)                  Input.GetKey/GetKeyDown/GetKeyUp(key) are true during the next frame.
+     *   PressKey(key)                  Input.GetKeyUp(key) is true during the next frame.
      *   Pause(paused), Focus(focused)  send OnApplicationPause/OnApplicationFocus to every enabled behaviour.
      *   SetLocation(enabledByUser, latitude, longitude, altitude)   what Input.location gives.
      *   HostMap                        URL host -> "127.0.0.1:PORT" for WWW; other ".example" hosts fail at once.
-     *   QuitRequested (Application.Quit), LastOpenedUrl (Application.OpenURL), LogToConsole, ActiveScene,
+     *   QuitRequested (Application.Quit), LogToConsole, ActiveScene,
      *   Exceptions                     every exception caught in a message, Invoke, coroutine, posted action or event
      *                                  listener, and every one given to Debug.LogException.
      *   Roots()                        the scene's root objects, then the DontDestroyOnLoad ones, in order.
      * The main thread has a SynchronizationContext whose posts run at the start of the next Step.
- * Clicks: Button.OnPointerClick, Toggle.OnPointerClick, EventTrigger.Execute(type, data) or EventTrigger.OnXxx(data).
      */
     public static class Engine
     {
@@ -44,7 +43,6 @@ namespace UnityEngine
         public static bool LogToConsole = true;
         public static readonly List<Exception> Exceptions = new List<Exception>();
         public static string ActiveScene { get; internal set; } = "";
-        public static string LastOpenedUrl;
 
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
@@ -69,7 +67,7 @@ namespace UnityEngine
         static AsyncOperation pendingOp;
         static long invokeSeq;
 
-        internal static double time, unscaledTime, deltaTime, unscaledDeltaTime;
+        internal static double time, unscaledTime, deltaTime;
         internal static float timeScale = 1f;
         internal static int frameCount;
         internal static System.Random rng = new System.Random(0);
@@ -80,7 +78,6 @@ namespace UnityEngine
             public string name;
             public double due;
             public long seq;
-            public bool cancelled;
         }
 
         public static void Reset()
@@ -105,8 +102,7 @@ namespace UnityEngine
             QuitRequested = false;
             lock (Exceptions) Exceptions.Clear();
             ActiveScene = "";
-            LastOpenedUrl = null;
-            time = unscaledTime = deltaTime = unscaledDeltaTime = 0;
+            time = unscaledTime = deltaTime = 0;
             timeScale = 1f;
             frameCount = 0;
             rng = new System.Random(0);
@@ -213,7 +209,6 @@ namespace UnityEngine
                     keys = pendingKeys;
                     pendingKeys = new HashSet<KeyCode>();
                 }
-                unscaledDeltaTime = dt;
                 deltaTime = dt * timeScale;
                 time += deltaTime;
                 unscaledTime += dt;
@@ -454,27 +449,13 @@ namespace UnityEngine
             invokes.Add(new Invocation { target = target, name = name, due = time + delay, seq = invokeSeq++ });
         }
 
-        internal static void CancelInvokes(MonoBehaviour target, string name)
-        {
-            foreach (var i in invokes)
-            {
-                if (i.target == target && (name == null || i.name == name)) i.cancelled = true;
-            }
-            invokes.RemoveAll(i => i.cancelled);
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string name)
-        {
-            return invokes.Any(i => !i.cancelled && i.target == target && (name == null || i.name == name));
-        }
-
         static void RunInvokes()
         {
             var due = invokes.Where(i => i.due <= time + 1e-6).OrderBy(i => i.due).ThenBy(i => i.seq).ToList();
             invokes.RemoveAll(i => i.due <= time + 1e-6);
             foreach (var i in due)
             {
-                if (i.cancelled || i.target.destroyed) continue;
+                if (i.target.destroyed) continue;
                 var m = Method(i.target.GetType(), i.name, 0);
                 if (m == null) Debug.LogError("Trying to Invoke method: " + i.target.GetType().Name + "." + i.name + " couldn't be called.");
                 else Call(i.target, m, null);
@@ -678,7 +659,6 @@ namespace UnityEngine
                     var op = pendingOp;
                     if (op != null && !op.allowSceneActivation)
                     {
-                        op.progress = 0.9f;
                         break;
                     }
                     pendingScene = null;

@@ -1,27 +1,21 @@
 // Stand-in for the Unity engine (UnityEngine, UnityEngine.SceneManagement): Time, Debug, Application, Screen, Input, Camera, assets, Resources, JsonUtility, attributes, scenes.
 using System;
 using System.IO;
-using System.Text;
 using LitJson;
 
 namespace UnityEngine
 {
     public static class Time
     {
-        public static float time { get { return (float)Engine.time; } }
         public static float deltaTime { get { return (float)Engine.deltaTime; } }
-        public static float unscaledTime { get { return (float)Engine.unscaledTime; } }
-        public static float unscaledDeltaTime { get { return (float)Engine.unscaledDeltaTime; } }
         public static float timeScale { get { return Engine.timeScale; } set { Engine.timeScale = value; } }
         public static float realtimeSinceStartup { get { return (float)Engine.unscaledTime; } }
-        public static int frameCount { get { return Engine.frameCount; } }
     }
 
     public enum LogType
     {
         Error,
         Assert,
-        Warning,
         Log,
         Exception
     }
@@ -30,15 +24,7 @@ namespace UnityEngine
     {
         public static void Log(object message) { Write(LogType.Log, message, ""); }
 
-        public static void LogWarning(object message) { Write(LogType.Warning, message, ""); }
-
         public static void LogError(object message) { Write(LogType.Error, message, Environment.StackTrace); }
-
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 
         // Also kept in Engine.Exceptions, so tests see exceptions that a stand-in caught and logged.
         public static void LogException(Exception exception)
@@ -58,8 +44,6 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11
     }
@@ -71,23 +55,15 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;
 
-        static string persistent, cache;
+        static string persistent;
 
         public static RuntimePlatform platform = RuntimePlatform.Android;
         public static string version = "1.0.0";
-        public static bool runInBackground;
-        public static bool isEditor { get { return false; } }
 
         public static string persistentDataPath
         {
             get { return persistent ?? (persistent = Folder("persistent")); }
             set { persistent = value; }
-        }
-
-        public static string temporaryCachePath
-        {
-            get { return cache ?? (cache = Folder("cache")); }
-            set { cache = value; }
         }
 
         static string Folder(string name)
@@ -98,8 +74,6 @@ namespace UnityEngine
         }
 
         public static void Quit() { Engine.QuitRequested = true; }
-
-        public static void OpenURL(string url) { Engine.LastOpenedUrl = url; }
 
         internal static void ResetDefaults()
         {
@@ -131,11 +105,7 @@ namespace UnityEngine
     public enum ScreenOrientation
     {
         Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        Landscape = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5
+        LandscapeLeft = 3
     }
 
     public sealed class SleepTimeout
@@ -164,27 +134,12 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
-        Escape = 27,
-        Space = 32,
-        UpArrow = 273,
-        DownArrow = 274,
-        RightArrow = 275,
-        LeftArrow = 276,
-        Home = 278,
-        Menu = 319
+        Escape = 27
     }
 
     public static class Input
     {
         public static LocationService location { get; internal set; } = new LocationService();
-
-        public static bool GetKey(KeyCode key) { return Engine.IsKey(key); }
-
-        public static bool GetKeyDown(KeyCode key) { return Engine.IsKey(key); }
 
         public static bool GetKeyUp(KeyCode key) { return Engine.IsKey(key); }
     }
@@ -199,8 +154,7 @@ namespace UnityEngine
 
     public struct LocationInfo
     {
-        public float latitude, longitude, altitude, horizontalAccuracy, verticalAccuracy;
-        public double timestamp;
+        public float latitude, longitude, altitude;
     }
 
     // What the device gives is set by Engine.SetLocation.
@@ -215,12 +169,10 @@ namespace UnityEngine
         internal void Set(bool enabledByUser, float latitude, float longitude, float altitude)
         {
             isEnabledByUser = enabledByUser;
-            data = new LocationInfo { latitude = latitude, longitude = longitude, altitude = altitude, timestamp = Engine.unscaledTime };
+            data = new LocationInfo { latitude = latitude, longitude = longitude, altitude = altitude };
         }
 
         public void Start() { status = isEnabledByUser ? LocationServiceStatus.Running : LocationServiceStatus.Failed; }
-
-        public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters) { Start(); }
 
         public void Stop() { status = LocationServiceStatus.Stopped; }
     }
@@ -228,9 +180,6 @@ namespace UnityEngine
     // A plain linear mapping: 100 screen pixels per world unit, world origin at the screen's centre.
     public class Camera : Behaviour
     {
-        public float orthographicSize = 5f, fieldOfView = 60f;
-        public bool orthographic = true;
-
         public static Camera main { get { return Engine.MainCamera(); } }
 
         public Vector3 WorldToScreenPoint(Vector3 p) { return new Vector3(p.x * 100f + Screen.width / 2f, p.y * 100f + Screen.height / 2f, p.z); }
@@ -241,8 +190,6 @@ namespace UnityEngine
     [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
     {
-        public int sortingOrder;
-
         public static void ForceUpdateCanvases()
         {
         }
@@ -250,13 +197,11 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
-        public Color color = Color.white;
     }
 
     public class AudioClip : Object
@@ -268,7 +213,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool mute, loop;
-        public float volume = 1f;
         bool playing;
         double playStart;
 
@@ -285,16 +229,6 @@ namespace UnityEngine
         }
 
         public void Stop() { playing = false; }
-
-        public void Pause() { playing = false; }
-
-        public void PlayOneShot(AudioClip clip)
-        {
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-        }
     }
 
     public class Texture : Object
@@ -315,36 +249,25 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
+            return new Sprite { name = texture != null ? texture.name : "" };
         }
     }
 
     public enum FontStyle
     {
-        Normal,
-        Bold,
-        Italic,
-        BoldAndItalic
+        Normal
     }
 
     public struct CharacterInfo
     {
-        public int index, size, advance;
-        public FontStyle style;
+        public int advance;
     }
 
     // Every character is half the size wide below 128 and the full size wide from 128 on.
     public class Font : Object
     {
-        public Font()
-        {
-        }
-
         public Font(string name) { this.name = name; }
 
         public void RequestCharactersInTexture(string characters, int size = 0, FontStyle style = FontStyle.Normal)
@@ -353,21 +276,9 @@ namespace UnityEngine
 
         public bool GetCharacterInfo(char ch, out CharacterInfo info, int size = 0, FontStyle style = FontStyle.Normal)
         {
-            info = new CharacterInfo { index = ch, size = size, style = style, advance = ch < 128 ? (int)Math.Round(size / 2.0) : size };
+            info = new CharacterInfo { advance = ch < 128 ? (int)Math.Round(size / 2.0) : size };
             return true;
         }
-    }
-
-    public class TextAsset : Object
-    {
-        public TextAsset() : this("")
-        {
-        }
-
-        public TextAsset(string text) { this.text = text ?? ""; }
-
-        public string text { get; private set; }
-        public byte[] bytes { get { return Encoding.UTF8.GetBytes(text); } }
     }
 
     public static class Resources
@@ -394,10 +305,6 @@ namespace UnityEngine
     public static class JsonUtility
     {
         public static T FromJson<T>(string json) { return JsonMapper.ToObject<T>(json); }
-
-        public static string ToJson(object obj) { return JsonMapper.ToJson(obj); }
-
-        public static string ToJson(object obj, bool prettyPrint) { return JsonMapper.ToJson(obj); }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -417,8 +324,6 @@ namespace UnityEngine
         internal readonly Type[] types;
 
         public RequireComponent(Type requiredComponent) { types = new[] { requiredComponent }; }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { types = new[] { requiredComponent, requiredComponent2 }; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -427,82 +332,9 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ExecuteInEditMode : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
     public sealed class AddComponentMenu : Attribute
     {
-        public AddComponentMenu(string menuName)
-        {
-        }
-
         public AddComponentMenu(string menuName, int order)
-        {
-        }
-    }
-
-    public class PropertyAttribute : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class HeaderAttribute : PropertyAttribute
-    {
-        public HeaderAttribute(string header)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : PropertyAttribute
-    {
-        public RangeAttribute(float min, float max)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TooltipAttribute : PropertyAttribute
-    {
-        public TooltipAttribute(string tooltip)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class SpaceAttribute : PropertyAttribute
-    {
-        public SpaceAttribute()
-        {
-        }
-
-        public SpaceAttribute(float height)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TextAreaAttribute : PropertyAttribute
-    {
-        public TextAreaAttribute()
-        {
-        }
-
-        public TextAreaAttribute(int minLines, int maxLines)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class MultilineAttribute : PropertyAttribute
-    {
-        public MultilineAttribute()
-        {
-        }
-
-        public MultilineAttribute(int lines)
         {
         }
     }
@@ -513,8 +345,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-
-        public bool IsValid() { return !string.IsNullOrEmpty(name); }
     }
 
     // The host registers each scene's builder with Engine.RegisterScene.

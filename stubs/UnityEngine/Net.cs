@@ -42,8 +42,6 @@ namespace UnityEngine
         string failure;
         AssetBundle bundle;
 
-        public string url { get; private set; }
-
         public WWW(string url) : this(url, (byte[])null, null)
         {
         }
@@ -52,13 +50,8 @@ namespace UnityEngine
         {
         }
 
-        public WWW(string url, byte[] postData) : this(url, postData, null)
-        {
-        }
-
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             string target = Engine.MapUrl(url, out failure);
             if (target == null)
             {
@@ -115,40 +108,19 @@ namespace UnityEngine
 
         public AssetBundle assetBundle { get { return bundle ?? (bundle = AssetBundle.LoadFromMemory(bytes)); } }
 
-        public Texture2D texture
-        {
-            get
-            {
-                var t = new Texture2D(2, 2);
-                t.LoadImage(bytes);
-                return t;
-            }
-        }
-
         public void Dispose() { cancel.Cancel(); }
     }
 
-    // Stand-in format: the bundle's text lines; each "scene:NAME" line names a scene in it.
     public class AssetBundle : Object
     {
-        public byte[] bytes { get; private set; }
-
         public static AssetBundle LoadFromFile(string path)
         {
             if (!File.Exists(path)) return null;
-            return new AssetBundle { bytes = File.ReadAllBytes(path), name = Path.GetFileName(path) };
+            return new AssetBundle { name = Path.GetFileName(path) };
         }
 
-        public static AssetBundle LoadFromMemory(byte[] binary) { return binary == null ? null : new AssetBundle { bytes = binary }; }
+        public static AssetBundle LoadFromMemory(byte[] binary) { return binary == null ? null : new AssetBundle(); }
 
         public void Unload(bool unloadAllLoadedObjects) { destroyed = true; }
-
-        public T LoadAsset<T>(string name) where T : Object { return null; }
-
-        public string[] GetAllScenePaths()
-        {
-            return Encoding.UTF8.GetString(bytes).Split('\n').Select(l => l.Trim())
-                .Where(l => l.StartsWith("scene:")).Select(l => l.Substring(6)).ToArray();
-        }
     }
 }

@@ -23,8 +23,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetInstanceID() { return instanceId; }
-
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
@@ -53,8 +51,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) { Engine.QueueDestroy(obj, 0f); }
 
-        public static void Destroy(Object obj, float t) { Engine.QueueDestroy(obj, t); }
-
         public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
@@ -65,24 +61,7 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, false, false); }
 
-        public static Object Instantiate(Object original, Transform parent) { return Cloner.Instantiate(original, parent, false, true); }
-
-        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
-        {
-            return Cloner.Instantiate(original, parent, worldPositionStays, true);
-        }
-
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null, false, false); }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Cloner.Instantiate(original, parent, false, true);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Cloner.Instantiate(original, parent, worldPositionStays, true);
-        }
 
         public static T FindObjectOfType<T>() where T : Object
         {
@@ -91,16 +70,6 @@ namespace UnityEngine
                 if (c is T t) return t;
             }
             return null;
-        }
-
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            var list = new List<T>();
-            foreach (var c in Engine.SceneComponents())
-            {
-                if (c is T t) list.Add(t);
-            }
-            return list.ToArray();
         }
     }
 
@@ -126,10 +95,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -137,11 +102,6 @@ namespace UnityEngine
             Engine.Attach(this, transformRef);
             asset = Engine.assetDepth > 0;
             if (!asset) Engine.AddRoot(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
         }
 
         public Transform transform { get { return transformRef; } }
@@ -181,8 +141,6 @@ namespace UnityEngine
             activeSelfFlag = value;
             Engine.Refresh(this);
         }
-
-        public bool CompareTag(string t) { return tag == t; }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
@@ -251,12 +209,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            var all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default(T);
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();
@@ -274,23 +226,9 @@ namespace UnityEngine
             foreach (var child in go.transformRef.children) Collect(child.go, includeInactive, list);
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transformRef; t != null; t = t.parentT)
-            {
-                var c = t.go.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
-
-        public void SendMessage(string methodName) { Engine.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver); }
-
         public void SendMessage(string methodName, object value) { Engine.SendMessage(this, methodName, value, true, SendMessageOptions.RequireReceiver); }
 
         public void SendMessage(string methodName, SendMessageOptions options) { Engine.SendMessage(this, methodName, null, false, options); }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { Engine.SendMessage(this, methodName, value, true, options); }
 
         // Active scene objects by name, or by path "A/B/C" from a root object.
         public static GameObject Find(string name)
@@ -337,27 +275,11 @@ namespace UnityEngine
 
         public string tag { get { return go.tag; } set { go.tag = value; } }
 
-        public bool CompareTag(string t) { return go.tag == t; }
-
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
-
-        public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
-
-        public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-
-        public void SendMessage(string methodName) { go.SendMessage(methodName); }
 
         public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
 
         public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, options); }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
     }
 
     public class Transform : Component, IEnumerable
@@ -377,7 +299,7 @@ namespace UnityEngine
             localEuler = src.localEuler;
         }
 
-        public Transform parent { get { return parentT; } set { SetParent(value, true); } }
+        public Transform parent { get { return parentT; } }
 
         public void SetParent(Transform p) { SetParent(p, true); }
 
@@ -443,17 +365,6 @@ namespace UnityEngine
             return t;
         }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (var t = this; t != null; t = t.parentT)
-            {
-                if (t == p) return true;
-            }
-            return false;
-        }
-
-        public int GetSiblingIndex() { return parentT != null ? parentT.children.IndexOf(this) : Engine.roots.IndexOf(go); }
-
         public void SetSiblingIndex(int index)
         {
             if (parentT == null)
@@ -484,8 +395,6 @@ namespace UnityEngine
 
         public Vector3 lossyScale { get { return parentT == null ? localScl : Vector3.Scale(parentT.lossyScale, localScl); } }
 
-        public Vector3 localEulerAngles { get { return localEuler; } set { localEuler = value; } }
-
         public Vector3 eulerAngles
         {
             get { return parentT == null ? localEuler : parentT.eulerAngles + localEuler; }
@@ -493,8 +402,6 @@ namespace UnityEngine
         }
 
         public void Rotate(Vector3 axis, float angle) { localEuler += axis * angle; }
-
-        public void Rotate(Vector3 eulers) { localEuler += eulers; }
 
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
@@ -528,17 +435,6 @@ namespace UnityEngine
             set { localPos = new Vector3(value.x, value.y, localPos.z); }
         }
 
-        public Vector2 offsetMin
-        {
-            get { return anchoredPosition - Vector2.Scale(sizeDelta, pivot); }
-            set
-            {
-                Vector2 d = value - offsetMin;
-                sizeDelta -= d;
-                anchoredPosition += Vector2.Scale(d, Vector2.one - pivot);
-            }
-        }
-
         public Vector2 offsetMax
         {
             get { return anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot); }
@@ -549,8 +445,6 @@ namespace UnityEngine
                 anchoredPosition += Vector2.Scale(d, pivot);
             }
         }
-
-        public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
     }
 
     public class Behaviour : Component
@@ -567,8 +461,6 @@ namespace UnityEngine
                 if (this is MonoBehaviour mb) Engine.RefreshBehaviour(mb);
             }
         }
-
-        public bool isActiveAndEnabled { get { return enabledFlag && go.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -577,14 +469,6 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time); }
 
-        public void CancelInvoke() { Engine.CancelInvokes(this, null); }
-
-        public void CancelInvoke(string methodName) { Engine.CancelInvokes(this, methodName); }
-
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
-
-        public bool IsInvoking() { return Engine.IsInvoking(this, null); }
-
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 
         public void StopCoroutine(IEnumerator routine)
@@ -592,14 +476,7 @@ namespace UnityEngine
             if (routine != null) Engine.StopCoroutines(this, routine, null);
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null) Engine.StopCoroutines(this, null, routine);
-        }
-
         public void StopAllCoroutines() { Engine.StopCoroutines(this, null, null); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction
@@ -624,21 +501,9 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-
-        public object Current { get { return null; } }
-
-        public bool MoveNext() { return keepWaiting; }
-
-        public void Reset()
-        {
-        }
     }
 
     public sealed class WaitUntil : CustomYieldInstruction
@@ -650,35 +515,14 @@ namespace UnityEngine
         public override bool keepWaiting { get { return !predicate(); } }
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly double until;
-
-        public WaitForSecondsRealtime(float time) { until = Engine.unscaledTime + time; }
-
-        public override bool keepWaiting { get { return Engine.unscaledTime < until - 1e-6; } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
         public bool allowSceneActivation = true;
-        public int priority;
         public event Action<AsyncOperation> completed;
 
         internal void Complete()
         {
-            progress = 1f;
             isDone = true;
             completed?.Invoke(this);
         }

@@ -8,8 +8,6 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
     // Listeners run in order; one that throws is logged (and kept in Engine.Exceptions) and the rest still run.
     [Serializable]
     public abstract class UnityEventBase
@@ -37,8 +35,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { calls.Add(call); }
 
-        public void RemoveListener(UnityAction call) { calls.Remove(call); }
-
         public void Invoke()
         {
             foreach (UnityAction a in Listeners()) Engine.Guard(() => a());
@@ -50,24 +46,9 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
 
-        public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
-
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> a in Listeners()) Engine.Guard(() => a(arg0));
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) { calls.Add(call); }
-
-        public void RemoveListener(UnityAction<T0, T1> call) { calls.Remove(call); }
-
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (UnityAction<T0, T1> a in Listeners()) Engine.Guard(() => a(arg0, arg1));
         }
     }
 }
@@ -97,46 +78,20 @@ namespace UnityEngine.EventSystems
         protected virtual void OnDestroy()
         {
         }
-
-        public virtual bool IsActive() { return isActiveAndEnabled; }
-    }
-
-    public class EventSystem : UIBehaviour
-    {
-        public static EventSystem current;
     }
 
     public class BaseEventData
     {
-        public GameObject selectedObject;
-
         public BaseEventData()
-        {
-        }
-
-        public BaseEventData(EventSystem eventSystem)
         {
         }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton
-        {
-            Left,
-            Right,
-            Middle
-        }
-
-        public Vector2 position, delta, pressPosition;
-        public InputButton button;
-        public int clickCount;
+        public Vector2 position, pressPosition;
 
         public PointerEventData()
-        {
-        }
-
-        public PointerEventData(EventSystem eventSystem)
         {
         }
     }
@@ -145,65 +100,18 @@ namespace UnityEngine.EventSystems
     {
     }
 
-    public interface IPointerClickHandler : IEventSystemHandler
-    {
-        void OnPointerClick(PointerEventData eventData);
-    }
-
-    public interface IPointerDownHandler : IEventSystemHandler
-    {
-        void OnPointerDown(PointerEventData eventData);
-    }
-
-    public interface IPointerUpHandler : IEventSystemHandler
-    {
-        void OnPointerUp(PointerEventData eventData);
-    }
-
-    public interface IDragHandler : IEventSystemHandler
-    {
-        void OnDrag(PointerEventData eventData);
-    }
-
-    public interface IBeginDragHandler : IEventSystemHandler
-    {
-        void OnBeginDrag(PointerEventData eventData);
-    }
-
     public interface IEndDragHandler : IEventSystemHandler
     {
         void OnEndDrag(PointerEventData eventData);
     }
 
-    public interface ISelectHandler : IEventSystemHandler
-    {
-        void OnSelect(BaseEventData eventData);
-    }
-
     public enum EventTriggerType
     {
-        PointerEnter,
-        PointerExit,
-        PointerDown,
-        PointerUp,
         PointerClick,
-        Drag,
-        Drop,
-        Scroll,
-        UpdateSelected,
-        Select,
-        Deselect,
-        Move,
-        InitializePotentialDrag,
-        BeginDrag,
-        EndDrag,
-        Submit,
-        Cancel
+        Select
     }
 
-    // The host fires entries with Execute(type, data) or the OnXxx handlers.
-    public class EventTrigger : MonoBehaviour, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler, IDragHandler,
-        IBeginDragHandler, IEndDragHandler, ISelectHandler
+    public class EventTrigger : MonoBehaviour
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData>
@@ -218,28 +126,6 @@ namespace UnityEngine.EventSystems
         }
 
         public List<Entry> triggers = new List<Entry>();
-
-        public void Execute(EventTriggerType id, BaseEventData eventData)
-        {
-            foreach (var e in triggers.ToArray())
-            {
-                if (e.eventID == id && e.callback != null) e.callback.Invoke(eventData);
-            }
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData) { Execute(EventTriggerType.PointerClick, eventData); }
-
-        public virtual void OnPointerDown(PointerEventData eventData) { Execute(EventTriggerType.PointerDown, eventData); }
-
-        public virtual void OnPointerUp(PointerEventData eventData) { Execute(EventTriggerType.PointerUp, eventData); }
-
-        public virtual void OnDrag(PointerEventData eventData) { Execute(EventTriggerType.Drag, eventData); }
-
-        public virtual void OnBeginDrag(PointerEventData eventData) { Execute(EventTriggerType.BeginDrag, eventData); }
-
-        public virtual void OnEndDrag(PointerEventData eventData) { Execute(EventTriggerType.EndDrag, eventData); }
-
-        public virtual void OnSelect(BaseEventData eventData) { Execute(EventTriggerType.Select, eventData); }
     }
 }
 
@@ -252,27 +138,10 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
-
-        public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable = true;
-    }
-
-    public enum TextAnchor
-    {
-        UpperLeft,
-        UpperCenter,
-        UpperRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight
     }
 
     public class Text : MaskableGraphic
@@ -282,44 +151,19 @@ namespace UnityEngine.UI
         public string text = "";
         public Font font = defaultFont;
         public int fontSize = 14;
-        public FontStyle fontStyle = FontStyle.Normal;
-        public TextAnchor alignment = TextAnchor.UpperLeft;
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled
-        }
-
         public Sprite sprite;
-        public Type type = Type.Simple;
-        public float fillAmount = 1f;
-        public bool preserveAspect;
-
-        public void SetNativeSize()
-        {
-        }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture;
     }
 
     public class Selectable : UIBehaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
-
-        public virtual bool IsInteractable() { return interactable; }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -327,15 +171,9 @@ namespace UnityEngine.UI
         }
 
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
-
-        // A press: onClick runs if the button is active, enabled and interactable.
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsActive() && IsInteractable()) onClick.Invoke();
-        }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler
+    public class Toggle : Selectable
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool>
@@ -355,11 +193,6 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(value);
             }
         }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsActive() && IsInteractable()) isOn = !isOn;
-        }
     }
 
     public class InputField : Selectable
@@ -369,15 +202,8 @@ namespace UnityEngine.UI
         {
         }
 
-        [Serializable]
-        public class SubmitEvent : UnityEvent<string>
-        {
-        }
-
         public OnChangeEvent onValueChanged = new OnChangeEvent();
-        public SubmitEvent onEndEdit = new SubmitEvent();
         public Text textComponent;
-        public Graphic placeholder;
         string current = "";
 
         // Setting a new text shows it in textComponent and raises onValueChanged.
@@ -395,61 +221,8 @@ namespace UnityEngine.UI
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
-    {
-        [Serializable]
-        public class ScrollRectEvent : UnityEvent<Vector2>
-        {
-        }
-
-        public RectTransform content, viewport;
-        public bool horizontal = true, vertical = true;
-        public Vector2 velocity;
-        public ScrollRectEvent onValueChanged = new ScrollRectEvent();
-        Vector2 normalized = new Vector2(0f, 1f);
-
-        public Vector2 normalizedPosition
-        {
-            get { return normalized; }
-            set
-            {
-                if (normalized == value) return;
-                normalized = value;
-                onValueChanged.Invoke(value);
-            }
-        }
-
-        public float horizontalNormalizedPosition
-        {
-            get { return normalized.x; }
-            set { normalizedPosition = new Vector2(value, normalized.y); }
-        }
-
-        public float verticalNormalizedPosition
-        {
-            get { return normalized.y; }
-            set { normalizedPosition = new Vector2(normalized.x, value); }
-        }
-
-        public void StopMovement() { velocity = Vector2.zero; }
-
-        public virtual void OnBeginDrag(PointerEventData eventData)
-        {
-        }
-
-        public virtual void OnDrag(PointerEventData eventData)
-        {
-        }
-
-        public virtual void OnEndDrag(PointerEventData eventData)
-        {
-        }
-    }
-
-    [RequireComponent(typeof(RectTransform))]
     public class CanvasScaler : UIBehaviour
     {
-        public Vector2 referenceResolution = new Vector2(800f, 600f);
         public float matchWidthOrHeight;
     }
 
@@ -463,26 +236,11 @@ namespace UnityEngine.UI
         public enum Constraint
         {
             Flexible,
-            FixedColumnCount,
             FixedRowCount
         }
 
         public Vector2 cellSize = new Vector2(100f, 100f), spacing;
         public Constraint constraint = Constraint.Flexible;
-        public int constraintCount = 2;
-    }
-
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-    {
-        public float spacing;
-    }
-
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-    }
-
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
     }
 
     // Preferred sizes are the rect's sizeDelta.
@@ -491,16 +249,5 @@ namespace UnityEngine.UI
         public static float GetPreferredWidth(RectTransform rect) { return rect.sizeDelta.x; }
 
         public static float GetPreferredHeight(RectTransform rect) { return rect.sizeDelta.y; }
-    }
-
-    public static class LayoutRebuilder
-    {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-        {
-        }
-
-        public static void MarkLayoutForRebuild(RectTransform rect)
-        {
-        }
     }
 }
