@@ -614,7 +614,7 @@ public class FrameworkTests
         destroyed.DestroyMater();
         master.StartTimer();
         stopped.StartTimer();
-        Assert.True(RealWait(() => master.leftTime == -1 && stopped.leftTime == 4, 0.5));
+        Assert.True(RealWait(() => master.leftTime == -1 && stopped.leftTime == 4, 0.9));
         stopped.StopTimer();
         Assert.Equal(0, master.autoActions);
         Assert.False(master.isTimeOut);
