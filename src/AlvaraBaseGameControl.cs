@@ -639,11 +639,12 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
     }
 
     /// <summary>
-    /// Drops queued messages and unblocks the queue. Time.timeScale is not reset here.
+    /// Drops queued messages, unblocks the queue and puts the backlog's 10x speed back to 1x.
     /// </summary>
     public void ResetMessagesHolder()
     {
         currentMessageComplete = true;
+        Time.timeScale = 1f;
         messagesHolder = new List<string>();
     }
 

@@ -168,7 +168,7 @@ public abstract class AlvaraBaseMaster
         needDestroy = true;
         if (timer != null)
         {
-            timer.Change(0, -1);
+            timer.Change(-1, 0);
             timer.Dispose();
             timer = null;
         }

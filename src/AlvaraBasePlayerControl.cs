@@ -64,6 +64,7 @@ public abstract class AlvaraBasePlayerControl : MonoBehaviour
             flag_offLine.SetActive(playerData.offLine);
         }
         flag_offLine.SetActive(playerData.offLine);
+        playerBean.offLine = playerData.offLine;
     }
 
     public abstract void Btn_Head_Click();

@@ -244,7 +244,7 @@ public class GVoiceController : MonoBehaviour
             int timeout = 10000; //joinRoom和QuitRoom接口，需要网络请求，如果timeout设为0，joinRoom立即返回以及QuitRoom会立即返回，但是如果此时没有网络会立即收到connectBroken回调；建议游戏设置timeout为10000，这样就相当于同步接口使用，如果没网会收到GV_ON_NET_ERR回调
             sVoiceEngine.QuitRoom(curEvent.roomName, timeout);
         }
-        else
+        else if (curEvent.status == VoiceStatus.RequestJoin)
         {
             //对方还没收到join成功回调 
             //setup event
@@ -302,6 +302,8 @@ public class GVoiceController : MonoBehaviour
             {
                 temp = "网络欠佳，连接语音服务器出现错误";
             }
+            curEvent.status = VoiceStatus.QuitComplete;
+            nextEvent.status = VoiceStatus.QuitComplete;
 
             CommonFunc.ShowMessage(temp);
         }

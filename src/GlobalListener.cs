@@ -365,12 +365,14 @@ public class GlobalListener : MonoBehaviour
         // 如果服务在20秒内未初始化，则认为初始化失败 
         if (maxWait < 1)
         { 
+            Input.location.Stop();
             yield break;
         }
 
         // 如果连接失败返回  
         if (Input.location.status == LocationServiceStatus.Failed)
         { 
+            Input.location.Stop();
             yield break;
         }
 

@@ -188,7 +188,10 @@ public class InviteSubDlg : MonoBehaviour
 		{
 			if(beans.Count > 0)
 			{
-				ShowFriendList();
+				if(userType == 1)
+				{
+					ShowFriendList();
+				}
 			}
 			else
 			{

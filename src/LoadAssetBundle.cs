@@ -57,6 +57,13 @@ public class LoadAssetBundle : MonoBehaviour {
             yield return new WaitForSeconds(0.2f);
         }
 
+        //下载失败时不保存也不加载
+        if (!string.IsNullOrEmpty(asset.error))
+        {
+            asset.Dispose();
+            yield break;
+        }
+
         //保存AssetBundle的WWW.bytes至本地文件夹
         SaveAsset2LocalFile(localUrl, bundleName, asset.bytes, asset.bytes.Length);
 

@@ -313,10 +313,15 @@ public class CatanSingleTests
         Engine.Run(2f);
         Assert.Equal(new[] { 8, hand[2] + 1, 2 }, new[] { gc.RobberPosition, me.sheep, seat2.sheep });
 
-        // Monopoly (the second card of two): every sheep of the others.
+        // Monopoly (the second card of two): every sheep of the others. A pick shows its digit; a
+        // cancel puts nothing on the hand's buttons, which monopoly never took from.
         Give(seat1, 1, 0, 2, 0, 0);
         UseCard(me, 1);
         Assert.Equal("垄断", gc.chooseResourceControl.text_info.text);
+        Click(Choose + "Hand/Sheep");
+        Assert.Single(HostApp.Find(Choose + "Chosen/Sheep/Num").transform.Cast<Transform>());
+        Click(Choose + "Btn_Cancel");
+        Assert.Equal("0", HostApp.Find(Choose + "Hand/Sheep/Text").GetComponent<Text>().text);
         Click(Choose + "Hand/Sheep", Choose + "Btn_Sure");
         Engine.Run(3f);
         Assert.Equal(new[] { hand[2] + 5, 0, 0 }, new[] { me.sheep, seat1.sheep, seat2.sheep });
@@ -330,6 +335,20 @@ public class CatanSingleTests
         Assert.Empty(me.cards);
         Assert.Empty(gc.layer_adder.transform.Cast<Transform>());
         Assert.True(Enabled(Btn + "FinishAction"));
+
+        // Eight cards: the carousel keeps their order both ways, and closing it leaves no card behind.
+        me.cards = Enumerable.Range(0, 8).Select(i => new CardBean { cardType = 5 }).ToList();
+        Click(Btn + "UseCards");
+        foreach (string b in new[] { "Right", "Left", "Right", "Right", "Right", "Right", "Right", "Left", "Right", "Left", "Left" })
+        {
+            Click("Canvas/UseCard/Btn_" + b);
+        }
+        for (int i = 0; i < 7; i++)
+        {
+            Assert.Same(me.cards[i], gc.useCardControl.showCardViews[i].GetChild(0).GetComponent<CardControl>().cardBean);
+        }
+        Click("Canvas/UseCard/Btn_Close");
+        Assert.Empty(Engine.Roots().SelectMany(r => r.GetComponentsInChildren<CardControl>(true)));
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -551,15 +551,40 @@ public class DialogTests : IDisposable
         GVoiceController.Instance().JoinRoom("202");
         Engine.Run(0.2f);
         Assert.True(voice.CurrentRoom == "202" && voice.MicOpen && voice.SpeakerOpen);
+
+        // A quit asked twice quits once; after a failed join the next join goes through.
+        GVoiceController controller = GVoiceController.Instance();
+        controller.QuitRoom();
+        controller.QuitRoom();
+        Engine.Run(0.2f);
+        controller.JoinRoom("203");
+        Engine.Run(0.2f);
+        Assert.Equal("203", voice.CurrentRoom);
+        controller.QuitRoom();
+        Engine.Run(0.2f);
+        GCloudVoiceEngine.NextJoinCode = IGCloudVoice.GCloudVoiceCompleteCode.GV_ON_NET_ERR;
+        controller.JoinRoom("204");
+        Engine.Run(0.2f);
+        Assert.Equal("网络欠佳，连接语音服务器出现错误", Message());
+        GCloudVoiceEngine.NextJoinCode = IGCloudVoice.GCloudVoiceCompleteCode.GV_ON_JOINROOM_SUCC;
+        controller.JoinRoom("205");
+        Engine.Run(0.2f);
+        Assert.Equal("205", voice.CurrentRoom);
     }
 
     [Fact]
     public void TheTestButtonLoadsTheBundleFromTheCacheOrDownloadsAndSavesItThenLoadsItsScene()
     {
-        Directory.CreateDirectory(Path.Combine(dir, "assets/test/UpdateCacheAndroid"));
-        File.WriteAllText(Path.Combine(dir, "assets/test/UpdateCacheAndroid/scenebundle"), "scene:SwitchTest");
         Engine.HostMap["assets.example"] = "127.0.0.1:" + server.HttpPort;
         Application.persistentDataPath = Path.Combine(dir, "persistent");
+        // The server has no bundle yet: its error page is neither kept nor loaded.
+        Start();
+        Click("Hall/RightSide/ButtonTestBundle");
+        Engine.Run(0.5f);
+        Assert.Equal("Hall", Engine.ActiveScene);
+        Assert.False(File.Exists(Path.Combine(dir, "persistent/UpdateCacheAndroid/scenebundle")));
+        Directory.CreateDirectory(Path.Combine(dir, "assets/test/UpdateCacheAndroid"));
+        File.WriteAllText(Path.Combine(dir, "assets/test/UpdateCacheAndroid/scenebundle"), "scene:SwitchTest");
         for (int i = 0; i < 2; i++)
         {
             Start();
@@ -567,7 +592,7 @@ public class DialogTests : IDisposable
             Engine.Run(0.5f);
             Assert.Equal("SwitchTest", Engine.ActiveScene);
             Assert.Equal("scene:SwitchTest", File.ReadAllText(Path.Combine(dir, "persistent/UpdateCacheAndroid/scenebundle")));
-            Assert.Equal(1, Count("assets/test/UpdateCacheAndroid/scenebundle"));
+            Assert.Equal(2, Count("assets/test/UpdateCacheAndroid/scenebundle"));
         }
     }
 

@@ -407,6 +407,12 @@ public class FrameworkTests
         Assert.True(game.btn_eixtGame.activeSelf);
         Assert.Equal(-1, game.meSeat);
         Assert.Equal("bob", Nick(1));
+        // leaving while a backlog plays at 10x puts the speed back
+        game.ReceiveMessage(Msg(203, "a"));
+        game.ReceiveMessage(Msg(203, "b"));
+        Assert.Equal(10f, Time.timeScale);
+        game.Btn_AlertExit_Sure_Click();
+        Assert.Equal(1f, Time.timeScale);
 
         // a replay started in the hall, of a record whose first line is the room's members
         Setup(RunMode.Replay, 2);

@@ -296,8 +296,8 @@ namespace CatanIsland
                     }
                     HighlightCanRobeBuilds(false);                                                        //消除高亮
                     toastView.SetActive(false);
-                    if (GameSettingControl.Instance().mode == GameMode.Single)
-                    {      //单机模式 定义资源掠夺玩家
+                    if (GameSettingControl.Instance().mode == GameMode.Single || GameSettingControl.Instance().mode == GameMode.Guide)
+                    {      //单机模式 教程模式 定义资源掠夺玩家
                         if (actionBeanHold.robPlayerSeat == meSeat)
                         {
                             ShowToast("你把自己抢劫了!");

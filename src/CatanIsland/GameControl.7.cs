@@ -383,9 +383,7 @@ namespace CatanIsland
                                 CreateRoad(turnSeat, roadPosition, 0, (isUseCardEnd) =>
                                 {
                                     roadPosition = CatanAIControl.Instance().ComputRoadPosition(this, turnSeat);//AI再次计算路径，返回道路的下标
-                                    // The second road does not recheck the 15-road cap, only the
-                                    // AI's slot choice.
-                                    if (roadPosition != -1)
+                                    if (roadPosition != -1 && playerControl.RoadedNum < 15)
                                     {
                                         CreateRoad(turnSeat, roadPosition, 0.5F, (isUseCardEnd2) =>
                                         {

@@ -214,7 +214,7 @@ namespace CatanIsland
                     int num = int.Parse(text.text);
                     
                     num += 1;
-                    text.text = "" + num;
+                    ChangeBtnNum(btnCopy2, num);
                     
                     if (!btnCopy2.activeSelf)
                     {
@@ -312,7 +312,7 @@ namespace CatanIsland
                         return;
                     }
 
-                    t2.text = ""+c2;
+                    ChangeBtnNum(btn2, c2);
                     
                     if (c2 == 0)
                     {
@@ -360,7 +360,7 @@ namespace CatanIsland
 
         /// <summary>
         /// The callback gets the mode and the picked types before ResetView clears the counters.
-        /// Reset also hands the picks back to the source buttons.
+        /// Reset also hands discard picks back to the source buttons.
         /// </summary>
         public void Btn_sure_Click()
         {
@@ -401,9 +401,9 @@ namespace CatanIsland
         }
 
         /// <summary>
-        /// Adds each picked count back onto its source button, zeroes the picks, and lowers visible
-        /// pick buttons by 100 at once. This cancels the 100-unit raise, so the next slide-up
-        /// starts from the same place.
+        /// In discard mode adds each picked count back onto its source button (monopoly and harvest
+        /// took none from them), zeroes the picks, and lowers visible pick buttons by 100 at once.
+        /// This cancels the 100-unit raise, so the next slide-up starts from the same place.
         /// </summary>
         public void ResetView()
         {
@@ -413,7 +413,7 @@ namespace CatanIsland
                 GameObject btnCopy = Btn_Copys[i];
                 int btnNum = int.Parse(btn.transform.GetChild(1).GetComponent<Text>().text);
                 int btnCopyNum = int.Parse(btnCopy.transform.GetChild(1).GetComponent<Text>().text);
-                ChangeBtnNum(btn,btnNum+btnCopyNum);
+                ChangeBtnNum(btn, chooseType == 1 ? btnNum + btnCopyNum : btnNum);
                 ChangeBtnNum(btnCopy,0);
                 if (btnCopy.activeSelf)
                 {

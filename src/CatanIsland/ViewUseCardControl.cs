@@ -23,8 +23,8 @@ namespace CatanIsland
         public Button Btn_Left;
         public Button Btn_Right;
 
-        private List<GameObject> leftCards;
-        private List<GameObject> rightCards;
+        private List<GameObject> leftCards = new List<GameObject>();
+        private List<GameObject> rightCards = new List<GameObject>();
         
         public void PrepareView()
         {
@@ -214,8 +214,8 @@ namespace CatanIsland
         }
 
         /// <summary>
-        /// Destroys only the card shown in each slot, then clears the hidden-card lists and puts
-        /// the buttons back to their opening state.
+        /// Destroys the card shown in each slot and the hidden cards, then clears the hidden-card
+        /// lists and puts the buttons back to their opening state.
         /// </summary>
         public void ResetView()
         {
@@ -226,6 +226,8 @@ namespace CatanIsland
                     Destroy(showCardView.GetChild(0).gameObject);
                 }
             }
+            leftCards.ForEach(Destroy);
+            rightCards.ForEach(Destroy);
             leftCards = new List<GameObject>();
             rightCards = new List<GameObject>();
 
