@@ -377,7 +377,7 @@ public class GlobalListener : MonoBehaviour
         }
 
         //拿到经纬度且判断是否拿到有效数值，赋值
-        if (Input.location.lastData.latitude > 0.00001f && Input.location.lastData.longitude > 0.00001f && Input.location.lastData.latitude > 0.00001f)
+        if (Mathf.Abs(Input.location.lastData.latitude) > 0.00001f && Mathf.Abs(Input.location.lastData.longitude) > 0.00001f && Mathf.Abs(Input.location.lastData.latitude) > 0.00001f)
         {
             WebSendMessage.Instance().SendUpdateLocationService(Input.location.lastData.latitude, Input.location.lastData.longitude, Input.location.lastData.altitude);
         }

@@ -186,9 +186,11 @@ namespace CatanIsland
                     chooseCount += 1;
                     ChangeBtnNum(btnCopy,chooseCount);
                     // On the first pick, the count button is shown and slides up 100 units over
-                    // 0.2 seconds. ResetView undoes the offset.
-                    if (!btnCopy.activeSelf)
+                    // 0.2 seconds. ResetView undoes the offset. An undo's slide-down that still
+                    // runs is ended first, which hides the button.
+                    if (chooseCount == 1)
                     {
+                        btnCopy.transform.DOKill(true);
                         btnCopy.gameObject.SetActive(true);
                         var pos = btnCopy.transform.position;
                         pos.y += 100f;
@@ -216,8 +218,9 @@ namespace CatanIsland
                     num += 1;
                     ChangeBtnNum(btnCopy2, num);
                     
-                    if (!btnCopy2.activeSelf)
+                    if (num == 1)
                     {
+                        btnCopy2.transform.DOKill(true);
                         btnCopy2.gameObject.SetActive(true);
                         var pos = btnCopy2.transform.position;
                         pos.y += 100f;
@@ -241,8 +244,9 @@ namespace CatanIsland
                     int chooseCount3 = int.Parse(btnCopy3.transform.GetChild(1).GetComponent<Text>().text);
                     chooseCount3 += 1;
                     ChangeBtnNum(btnCopy3,chooseCount3);
-                    if (!btnCopy3.activeSelf)
+                    if (chooseCount3 == 1)
                     {
+                        btnCopy3.transform.DOKill(true);
                         btnCopy3.gameObject.SetActive(true);
                         var pos = btnCopy3.transform.position;
                         pos.y += 100f;

@@ -38,7 +38,7 @@ namespace CatanIsland
                 temp.GetComponent<Image>().sprite = gameControl.CardImgs[card.cardType-1];
                 temp.GetComponent<CardControl>().cardBean = card;
                 // The first four cards fill slots 3 to 6, with the first card in the centre slot.
-                // The rest wait in rightCards.
+                // The rest wait hidden under this view in rightCards.
                 if (i < 4)
                 {
                     temp.transform.SetParent(showCardViews[i+3],false);
@@ -46,6 +46,8 @@ namespace CatanIsland
                 }
                 else
                 {
+                    temp.transform.SetParent(transform,false);
+                    temp.SetActive(false);
                     rightCards.Add(temp);
                 }
             }

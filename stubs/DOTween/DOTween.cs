@@ -83,6 +83,22 @@ namespace DG.Tweening
             active.RemoveAll(t => t.killed || t.completed || t.nested);
         }
 
+        // Kills the running root tweens of target; complete first takes each to its end, firing onComplete.
+        internal static void Kill(UnityEngine.Object target, bool complete)
+        {
+            foreach (var t in active.ToArray())
+            {
+                if (t.target == target && !t.killed && !t.completed && !t.nested)
+                {
+                    if (complete)
+                    {
+                        t.Advance(t.duration);
+                    }
+                    t.killed = true;
+                }
+            }
+        }
+
         internal static void Fire(TweenCallback callback)
         {
             if (callback == null)
@@ -116,6 +132,7 @@ namespace DG.Tweening
 
         public TweenCallback onComplete;
 
+        internal UnityEngine.Object target;
         internal float duration, position;
         internal bool completed, killed, nested;
 
@@ -253,7 +270,6 @@ namespace DG.Tweening.Core
     // A value tween from the value read on its first update to endValue.
     public sealed class TweenerCore<T1, T2, TPlugOptions> : Tweener where TPlugOptions : struct
     {
-        readonly UnityEngine.Object target;
         readonly Func<T1> getter;
         readonly Action<T1> setter;
         readonly Func<T1, T2, float, T1> lerp;

@@ -78,6 +78,11 @@ namespace DG.Tweening
             return t;
         }
 
+        public static void DOKill(this Component target, bool complete = false)
+        {
+            DOTween.Kill(target, complete);
+        }
+
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
             return Vector(target, () => target.position, v => target.position = v, endValue, duration, snapping);

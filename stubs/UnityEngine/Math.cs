@@ -109,6 +109,7 @@ namespace UnityEngine
         public static int Min(int a, int b) { return a < b ? a : b; }
         public static int Max(int a, int b) { return a > b ? a : b; }
         public static float Ceil(float f) { return (float)Math.Ceiling(f); }
+        public static float Abs(float f) { return Math.Abs(f); }
     }
 
     // Seedable through InitState (and Engine.Reset, which seeds 0).
