@@ -26,7 +26,7 @@ public class AlvaraBaseControl : MonoBehaviour
 	{
 		get
 		{
-			if ((UnityEngine.Object)mCanera == (UnityEngine.Object)null)
+			if (mCanera == null)
 			{
 				mCanera = Camera.main;
 			}
@@ -41,7 +41,7 @@ public class AlvaraBaseControl : MonoBehaviour
 			touchDuration += Time.deltaTime;
 			// Fires every frame once the press has lasted 0.4 seconds, until the pointer is
 			// released.
-			if (touchDuration >= 0.4f)
+			if (touchDuration >= timeLong)
 			{
 				Touch_LongTouch();
 			}
@@ -71,8 +71,9 @@ public class AlvaraBaseControl : MonoBehaviour
 	{
 		// Click tolerance is 2 pixels per 160 dpi, rounded up. For example, 320 dpi gives ±4
 		// pixels around the press point.
-		int num = (int)Math.Ceiling((float)Screen.dpi / 160f) * 2;
-		if (((PointerEventData)eventData).position.x >= touchDownPosition.x - num && ((PointerEventData)eventData).position.x <= touchDownPosition.x + num && ((PointerEventData)eventData).position.y >= touchDownPosition.y - num && ((PointerEventData)eventData).position.y <= touchDownPosition.y + num)
+		int tolerance = (int)Math.Ceiling(Screen.dpi / 160f) * 2;
+		if (((PointerEventData)eventData).position.x >= touchDownPosition.x - tolerance && ((PointerEventData)eventData).position.x <= touchDownPosition.x + tolerance && ((PointerEventData)eventData).position.y >= touchDownPosition.y - tolerance && ((PointerEventData)eventData).position.y <= touchDownPosition.y + tolerance)
+
 		{
 			Touch_Click(eventData);
 			hasDrag = false;

@@ -146,8 +146,8 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
 
     public virtual void Start()
     {
-        FitCanvasScaler(this.canvasScaler);
-        FitFullScreen(this.canvasRootTransform);
+        FitCanvasScaler(canvasScaler);
+        FitFullScreen(canvasRootTransform);
         InitGame();
     }
 
@@ -214,7 +214,7 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
                 }
 
                 // Surrender is offered only in two-player online games.
-                if (AlvaraBaseGameControl.playerNum == 2)
+                if (playerNum == 2)
                 {
                     btn_surrenderGame.SetActive(true);
                 }
@@ -223,12 +223,11 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
 
                 // Finds the local seat by matching the user id; this must run before
                 // InitPlayerControls, which may depend on meSeat.
-                List<RoomMemberData>.Enumerator enumerator = NetManager.Instance().userData.roomMemberDataList.GetEnumerator();
-                while (enumerator.MoveNext())
+                foreach (RoomMemberData member in NetManager.Instance().userData.roomMemberDataList)
                 {
-                    if (enumerator.Current.userid == NetManager.Instance().userData.userid)
+                    if (member.userid == NetManager.Instance().userData.userid)
                     {
-                        meSeat = enumerator.Current.seatNum;
+                        meSeat = member.seatNum;
                         break;
                     }
                 }
@@ -261,12 +260,11 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
                 btn_mic.SetActive(false);
                 btn_voice.SetActive(false);
 
-                List<RoomMemberData>.Enumerator enumerator2 = NetManager.Instance().userData.roomMemberDataList.GetEnumerator();
-                while (enumerator2.MoveNext())
+                foreach (RoomMemberData member in NetManager.Instance().userData.roomMemberDataList)
                 {
-                    if (enumerator2.Current.userid == NetManager.Instance().userData.userid)
+                    if (member.userid == NetManager.Instance().userData.userid)
                     {
-                        meSeat = enumerator2.Current.seatNum;
+                        meSeat = member.seatNum;
                         break;
                     }
                 }
@@ -283,18 +281,17 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
     /// </summary>
     public void RefreshOnlineGamePlayers()
     {
-        List<RoomMemberData>.Enumerator enumerator = NetManager.Instance().userData.roomMemberDataList.GetEnumerator();
-        while (enumerator.MoveNext())
+        foreach (RoomMemberData member in NetManager.Instance().userData.roomMemberDataList)
         {
-            AlvaraBasePlayerBean alvaraBasePlayerBean = new AlvaraBasePlayerBean();
-            alvaraBasePlayerBean.playerId = enumerator.Current.userid;
-            alvaraBasePlayerBean.nickname = enumerator.Current.nickName;
-            alvaraBasePlayerBean.iconUrl = enumerator.Current.iconUrl;
-            alvaraBasePlayerBean.seatNum = enumerator.Current.seatNum;
-            alvaraBasePlayerBean.offLine = enumerator.Current.offLine;
-            alvaraBasePlayerBean.skinUrlList = enumerator.Current.skinUrlList;
-            alvaraBasePlayerBean.isVip = enumerator.Current.isvip;
-            RefreshPlayerControl(alvaraBasePlayerBean);
+            AlvaraBasePlayerBean playerBean = new AlvaraBasePlayerBean();
+            playerBean.playerId = member.userid;
+            playerBean.nickname = member.nickName;
+            playerBean.iconUrl = member.iconUrl;
+            playerBean.seatNum = member.seatNum;
+            playerBean.offLine = member.offLine;
+            playerBean.skinUrlList = member.skinUrlList;
+            playerBean.isVip = member.isvip;
+            RefreshPlayerControl(playerBean);
         }
     }
 
@@ -315,7 +312,7 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
         {
             if (i == meSeat)
             {
-                AlvaraBasePlayerBean alvaraBasePlayerBean = new AlvaraBasePlayerBean
+                AlvaraBasePlayerBean playerBean = new AlvaraBasePlayerBean
                 {
                     playerId = NetManager.Instance().userData.userid,
                     nickname = NetManager.Instance().userData.nickname,
@@ -324,24 +321,24 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
                     skinUrlList = NetManager.Instance().userData.wearedUrlList,
                     iconUrl = NetManager.Instance().userData.iconurl
                 };
-                RefreshPlayerControl(alvaraBasePlayerBean);
-                list.Add(alvaraBasePlayerBean);
+                RefreshPlayerControl(playerBean);
+                list.Add(playerBean);
             }
             else
             {
-                AlvaraBasePlayerBean alvaraBasePlayerBean = new AlvaraBasePlayerBean
+                AlvaraBasePlayerBean playerBean = new AlvaraBasePlayerBean
                 {
                     isrobot = true,
                     playerId = i,
                     nickname = "机器人" + (i + 1) + "号",
                     seatNum = i,
                     skinUrlList = new List<string>
-        {
-            "http://cdn.example/skin/base.png"
-        }
+                    {
+                        "http://cdn.example/skin/base.png"
+                    }
                 };
-                RefreshPlayerControl(alvaraBasePlayerBean);
-                list.Add(alvaraBasePlayerBean);
+                RefreshPlayerControl(playerBean);
+                list.Add(playerBean);
             }
         }
         return list;
@@ -422,12 +419,12 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
             }
             // The seat view is updated only when the whole second changes. For example, 3.2 going
             // to 2.9 gives a ceiling of 4 then 3, which triggers a refresh.
-            int num = (int)Math.Ceiling(timeLeft);
+            int lastSecond = (int)Math.Ceiling(timeLeft);
             timeLeft -= Time.deltaTime;
-            int num2 = (int)Math.Ceiling(timeLeft);
-            if (num2 != num)
+            int second = (int)Math.Ceiling(timeLeft);
+            if (second != lastSecond)
             {
-                RefreshPlayerActionTime(num2);
+                RefreshPlayerActionTime(second);
             }
             if (timeLeft <= 0f)
             {
@@ -465,9 +462,8 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
         soundPlayer.playSound(sound_exit);
         alertView_exit.SetActive(false);
         ResetMessagesHolder();
-        // -2 is SleepTimeout.SystemSetting, which hands screen sleep back to the OS before
-        // leaving.
-        Screen.sleepTimeout = -2;
+        // Hands screen sleep back to the OS before leaving.
+        Screen.sleepTimeout = SleepTimeout.SystemSetting;
         switch (mode)
         {
             case RunMode.Tutorial:
@@ -520,15 +516,14 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
         // Code 126 with the user id as body asks the room to record this player's surrender.
         dictionary.Add("code", 126);
         dictionary.Add("body", NetManager.Instance().userData.userid.ToString());
-        string message = JsonMapper.ToJson(dictionary);
-        NetManager.Instance().SendMsgByRoom(message);
+        NetManager.Instance().SendMsgByRoom(JsonMapper.ToJson(dictionary));
+
     }
 
     public void Btn_Chat_Click()
     {
         soundPlayer.playSound(sound_normalBtn);
-        string chatParentPathInScene = CommonFunc.GetChatParentPathInScene();
-        CommonFunc.ShowChatDlg(chatParentPathInScene);
+        CommonFunc.ShowChatDlg(CommonFunc.GetChatParentPathInScene());
     }
 
     public void Btn_Continue_Click()
@@ -551,7 +546,7 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
     public void Btn_Share_Click()
     {
         soundPlayer.playSound(sound_normalBtn);
-        CommonFunc.ShowMessage("暂时不支持分享", 0f, null);
+        CommonFunc.ShowMessage("暂时不支持分享");
     }
 
     public void ReceiveMessage(string message)
@@ -562,17 +557,17 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
         {
             return;
         }
-        AlvaraBaseMessageBean alvaraBaseMessageBean = JsonUtility.FromJson<AlvaraBaseMessageBean>(message);
-        if (alvaraBaseMessageBean == null)
+        AlvaraBaseMessageBean messageBean = JsonUtility.FromJson<AlvaraBaseMessageBean>(message);
+        if (messageBean == null)
         {
             return;
         }
         // Only messages flagged as coming from the server are acted on.
-        if (!alvaraBaseMessageBean.fromserver)
+        if (!messageBean.fromserver)
         {
             return;
         }
-        int code = alvaraBaseMessageBean.code;
+        int code = messageBean.code;
         // Code 100 is a recovery snapshot; it runs at once and only when it belongs to the local
         // player. All other codes are queued.
         if (code != 100)
@@ -580,9 +575,9 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
             HoldAMessage(message);
             return;
         }
-        string body = alvaraBaseMessageBean.body;
-        AlvaraBaseRecoverBean alvaraBaseRecoverBean = JsonUtility.FromJson<AlvaraBaseRecoverBean>(body);
-        if (alvaraBaseRecoverBean.playerId == NetManager.Instance().userData.userid)
+        string body = messageBean.body;
+        AlvaraBaseRecoverBean recoverBean = JsonUtility.FromJson<AlvaraBaseRecoverBean>(body);
+        if (recoverBean.playerId == NetManager.Instance().userData.userid)
         {
             RecoverGame(body);
         }
@@ -650,10 +645,9 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
 
     private void RefreshSpeakerStatus()
     {
-        List<RoomMemberData>.Enumerator enumerator = NetManager.Instance().userData.roomMemberDataList.GetEnumerator();
-        while (enumerator.MoveNext())
+        foreach (RoomMemberData member in NetManager.Instance().userData.roomMemberDataList)
         {
-            playerControls[enumerator.Current.seatNum].flag_speaking.SetActive(enumerator.Current.speakStatus);
+            playerControls[member.seatNum].flag_speaking.SetActive(member.speakStatus);
         }
     }
 
@@ -692,10 +686,10 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
         {
             return;
         }
-        GiftDlg component = giftView.GetComponent<GiftDlg>();
-        if (component != null)
+        GiftDlg giftDlg = giftView.GetComponent<GiftDlg>();
+        if (giftDlg != null)
         {
-            component.ShowDialogGift(playerId);
+            giftDlg.ShowDialogGift(playerId);
         }
 
         // Slides the gift popup in from 646 units to the right over 0.2 seconds.
@@ -711,14 +705,14 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
     {
         if (giftView.activeInHierarchy)
         {
-            GiftDlg component = giftView.GetComponent<GiftDlg>();
-            if (component != null)
+            GiftDlg giftDlg = giftView.GetComponent<GiftDlg>();
+            if (giftDlg != null)
             {
-                Vector3 aimPisitionFromUserId = GetAimPisitionFromUserId(receiveGiftData.targetuserid);
+                Vector3 targetPosition = GetAimPisitionFromUserId(receiveGiftData.targetuserid);
                 // A zero position means the user has no seat view, so no animation plays.
-                if (aimPisitionFromUserId != Vector3.zero)
+                if (targetPosition != Vector3.zero)
                 {
-                    component.StartCatanSendGiftAnim(aimPisitionFromUserId, receiveGiftData.giftid);
+                    giftDlg.StartCatanSendGiftAnim(targetPosition, receiveGiftData.giftid);
                 }
             }
         }
@@ -726,16 +720,16 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
 
     public void PlayCatanGiftAnim(ReceiveGiftData receiveGiftData)
     {
-        Vector3 aimPisitionFromUserId = GetAimPisitionFromUserId(receiveGiftData.userid);
-        Vector3 aimPisitionFromUserId2 = GetAimPisitionFromUserId(receiveGiftData.targetuserid);
-        if (aimPisitionFromUserId != Vector3.zero && aimPisitionFromUserId2 != Vector3.zero)
+        Vector3 senderPosition = GetAimPisitionFromUserId(receiveGiftData.userid);
+        Vector3 targetPosition = GetAimPisitionFromUserId(receiveGiftData.targetuserid);
+        if (senderPosition != Vector3.zero && targetPosition != Vector3.zero)
         {
-            GiftAnimUtil.Instance().PlayReceiveGiftAnim(aimPisitionFromUserId, aimPisitionFromUserId2, receiveGiftData.giftid);
+            GiftAnimUtil.Instance().PlayReceiveGiftAnim(senderPosition, targetPosition, receiveGiftData.giftid);
         }
         // A sender with no seat, such as a spectator, animates from watcherPoint instead.
-        if (aimPisitionFromUserId == Vector3.zero && aimPisitionFromUserId2 != Vector3.zero)
+        if (senderPosition == Vector3.zero && targetPosition != Vector3.zero)
         {
-            GiftAnimUtil.Instance().PlayReceiveGiftAnim(this.watcherPoint.transform.position, aimPisitionFromUserId2, receiveGiftData.giftid);
+            GiftAnimUtil.Instance().PlayReceiveGiftAnim(watcherPoint.transform.position, targetPosition, receiveGiftData.giftid);
         }
     }
 
@@ -748,50 +742,49 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
     {
         if (!toast)
         {
-            toast = (UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Stones/toast")) as GameObject);
-            toast.transform.SetParent(GameObject.Find("Canvas").transform, worldPositionStays: false);
+            toast = Instantiate(Resources.Load("Prefabs/Stones/toast")) as GameObject;
+            toast.transform.SetParent(GameObject.Find("Canvas").transform, false);
         }
         toast.transform.SetAsLastSibling();
-        Text component = toast.transform.Find("Text").gameObject.GetComponent<Text>();
-        float num = 500f;
-        float num2 = 80f;
-        Font font = component.font;
-        font.RequestCharactersInTexture(msg, component.fontSize, FontStyle.Normal);
-        float num3 = 0f;
-        int i = 0;
+        Text textCtl = toast.transform.Find("Text").gameObject.GetComponent<Text>();
+        float width = 500f;
+        float height = 80f;
+        Font font = textCtl.font;
+        font.RequestCharactersInTexture(msg, textCtl.fontSize, FontStyle.Normal);
+        float textLength = 0f;
         CharacterInfo info;
-        for (int length = msg.Length; i < length; i++)
+        for (int i = 0; i < msg.Length; i++)
         {
-            font.GetCharacterInfo(msg[i], out info, component.fontSize);
-            num3 += (float)info.advance;
+            font.GetCharacterInfo(msg[i], out info, textCtl.fontSize);
+            textLength += info.advance;
         }
         // Short text sizes the width to fit plus 120 of padding. Longer text keeps a width of 500
         // and grows by 40 per 380-advance line. For example, an advance of 800 gives 3 lines, so a
         // height of 160.
-        if (num3 < 380f)
+        if (textLength < 380f)
         {
-            num = num3 + 120f;
+            width = textLength + 120f;
         }
         else
         {
-            num2 = 40f * Mathf.Ceil(num3 / 380f) + 40f;
+            height = 40f * Mathf.Ceil(textLength / 380f) + 40f;
         }
-        ((RectTransform)toast.transform).sizeDelta = new Vector2(num, num2);
+        ((RectTransform)toast.transform).sizeDelta = new Vector2(width, height);
         // Starts just above the top edge, drops to y = 200, holds, then slides back up.
-        toast.transform.localPosition = new Vector3(0f, (float)(Screen.height / 2) + num2 / 2f, 0f);
+        toast.transform.localPosition = new Vector3(0f, Screen.height / 2 + height / 2f, 0f);
         if (toastSequence != null)
         {
             // Finishes any toast still showing so the new one starts from a clean state.
             toastSequence.Complete();
         }
         toast.SetActive(true);
-        component.text = msg;
+        textCtl.text = msg;
         toastSequence = DOTween.Sequence();
-        toastSequence.Append(toast.transform.DOLocalMove(new Vector3(0f, 200f, 0f), 0.3f, snapping: false).SetEase(Ease.OutBack)).AppendInterval(showTime)
-            .Append(toast.transform.DOLocalMove(new Vector3(0f, Screen.height / 2 + num2 / 2f, 0f), 0.2f));
+        toastSequence.Append(toast.transform.DOLocalMove(new Vector3(0f, 200f, 0f), 0.3f).SetEase(Ease.OutBack)).AppendInterval(showTime)
+            .Append(toast.transform.DOLocalMove(new Vector3(0f, Screen.height / 2 + height / 2f, 0f), 0.2f));
         toastSequence.onComplete = delegate
         {
-            toast.SetActive(value: false);
+            toast.SetActive(false);
         };
     }
 
@@ -799,7 +792,7 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
     {
         // 0.5622189 is about 375:667. Screens wider than that match width, and narrower ones match
         // height.
-        if ((float)Screen.width / (float)Screen.height > 0.5622189f)
+        if ((float)Screen.width / Screen.height > 0.5622189f)
         {
             scaler.matchWidthOrHeight = 0f;
         }
@@ -814,7 +807,8 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
         if (CommonFunc.IsiPhoneX())
         {
             // Shrinks the root by 8% on devices that CommonFunc reports as iPhone X.
-            aimTransform.transform.localScale *= 0.92f;
+            aimTransform.localScale *= 0.92f;
+
         }
     }
 }

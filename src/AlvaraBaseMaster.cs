@@ -73,7 +73,8 @@ public abstract class AlvaraBaseMaster
                         if (leftTime == -2)
                         {
                             leftTime = 0;
-                            timer.Change(-1, 0);
+                            timer.Change(Timeout.Infinite, 0);
+
                             isTimeOut = true;
                             AutoAction();
                         }
@@ -85,7 +86,8 @@ public abstract class AlvaraBaseMaster
                     if (leftTime == -2)
                     {
                         leftTime = 0;
-                        timer.Change(-1, 0);
+                        timer.Change(Timeout.Infinite, 0);
+
                         isTimeOut = true;
                         AutoAction();
                     }
@@ -102,7 +104,8 @@ public abstract class AlvaraBaseMaster
     {
         if (timer != null)
         {
-            timer.Change(-1, 0);
+            timer.Change(Timeout.Infinite, 0);
+
         }
     }
 
@@ -149,8 +152,7 @@ public abstract class AlvaraBaseMaster
         dictionary.Add("code", 130);
         dictionary.Add("body", playerId.ToString());
         dictionary.Add("fromserver", true);
-        string msg = JsonMapper.ToJson(dictionary);
-        SendMessage(msg);
+        SendMessage(JsonMapper.ToJson(dictionary));
     }
 
     public void ActionError(int playerId)
@@ -159,8 +161,7 @@ public abstract class AlvaraBaseMaster
         dictionary.Add("code", 500);
         dictionary.Add("body", playerId.ToString());
         dictionary.Add("fromserver", true);
-        string msg = JsonMapper.ToJson(dictionary);
-        SendMessage(msg);
+        SendMessage(JsonMapper.ToJson(dictionary));
     }
 
     public void DestroyMater()
@@ -168,7 +169,8 @@ public abstract class AlvaraBaseMaster
         needDestroy = true;
         if (timer != null)
         {
-            timer.Change(-1, 0);
+            timer.Change(Timeout.Infinite, 0);
+
             timer.Dispose();
             timer = null;
         }

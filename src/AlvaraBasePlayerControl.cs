@@ -43,7 +43,7 @@ public abstract class AlvaraBasePlayerControl : MonoBehaviour
 
         if (!playerData.iconUrl.Equals(playerBean.iconUrl))
         {
-            ((Component)image_headIcon).GetComponent<AsyncImageDownload>().SetAsyncImage(playerData.iconUrl, image_headIcon);
+            image_headIcon.GetComponent<AsyncImageDownload>().SetAsyncImage(playerData.iconUrl, image_headIcon);
         }
         playerBean.iconUrl = playerData.iconUrl;
 
@@ -55,7 +55,8 @@ public abstract class AlvaraBasePlayerControl : MonoBehaviour
 
         if (!playerData.skinUrlList[0].Equals(playerBean.skinUrlList[0]))
         {
-            ((Component)image_skin).GetComponent<AsyncImageDownload>().SetAsyncImage(playerData.skinUrlList[0], image_skin);
+            image_skin.GetComponent<AsyncImageDownload>()
+.SetAsyncImage(playerData.skinUrlList[0], image_skin);
         }
         playerBean.skinUrlList = playerData.skinUrlList;
 
