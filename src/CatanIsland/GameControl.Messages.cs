@@ -238,7 +238,7 @@ namespace CatanIsland
                                 ToForbidActionState();//去除倒计时
                             }
                         }
-                        else if (playerActionBean.actionType != 7 && playerActionBean.actionType != 8 && playerActionBean.actionType != 11)
+                        else if (playerActionBean.actionType != ActionTypeNo.ROBE_MOVE_RESOURCE && playerActionBean.actionType != ActionTypeNo.BUY_CARD && playerActionBean.actionType != ActionTypeNo.DIO_DICE)
                         {//此时用户已连上房间
                             InvokeCompleteMessage(0);
                             return;
@@ -513,7 +513,7 @@ namespace CatanIsland
                     ShowGameOver(gameOverBean207);
                     InvokeCompleteMessage(0);
                     break;
-                case 100:
+                case Contans.ROOM_RECOVER_MESSAGE:
                     RecoverBean recoverBean = JsonMapper.ToObject<RecoverBean>(messageBean.body);
                     // A recover can arrive mid-game: the snapshot goes onto a reset board and seats.
                     ResetSingleGame();

@@ -309,7 +309,7 @@ namespace CatanIsland
 				case 4:
 					actionBeanHold = new PlayerActionBean();
 					actionBeanHold.playerId = NetManager.Instance().userData.userid;
-					actionBeanHold.actionType = 8;
+					actionBeanHold.actionType = ActionTypeNo.BUY_CARD;
 
 					view_Sure.SetActive(true);
 					break;

@@ -595,7 +595,7 @@ namespace CatanIsland
                         }
                         guideView.transform.GetChild(4).gameObject.SetActive(false);
                     }
-                    actionBeanHold.actionType = 1;
+                    actionBeanHold.actionType = ActionTypeNo.BUILD;
                     break;
                 case 2:
                     if (GameSettingControl.Instance().mode == GameMode.Guide)
@@ -606,10 +606,10 @@ namespace CatanIsland
                         }
                         guideView.transform.GetChild(4).gameObject.SetActive(false);
                     }
-                    actionBeanHold.actionType = 3;
+                    actionBeanHold.actionType = ActionTypeNo.LEVELUP;
                     break;
                 case 3:
-                    actionBeanHold.actionType = 7;
+                    actionBeanHold.actionType = ActionTypeNo.ROBE_MOVE_RESOURCE;
                     // The robbed player is the one whose seat owns this vertex.
                     actionBeanHold.robPlayerSeat = buildControl.playerSeat;
                     actionBeanHold.robPlayerId = playerControls[buildControl.playerSeat].playerId;
@@ -638,7 +638,7 @@ namespace CatanIsland
             }
             actionBeanHold = new PlayerActionBean();
             actionBeanHold.playerId = NetManager.Instance().userData.userid;
-            actionBeanHold.actionType = 2;
+            actionBeanHold.actionType = ActionTypeNo.ROAD;
             actionBeanHold.position = roadControls.IndexOf(roadControl);
 
             view_Sure.SetActive(true);
@@ -651,7 +651,7 @@ namespace CatanIsland
         {
             actionBeanHold = new PlayerActionBean();
             actionBeanHold.playerId = NetManager.Instance().userData.userid;
-            actionBeanHold.actionType = 6;
+            actionBeanHold.actionType = ActionTypeNo.ROBE_BUILD;
             actionBeanHold.position = piceCoontrols.IndexOf(piceControl);
 
             view_Sure.SetActive(true);
@@ -667,13 +667,13 @@ namespace CatanIsland
             audioPlayer.playSound(sound_sureExchange);
             actionBeanHold = new PlayerActionBean();
             actionBeanHold.playerId = NetManager.Instance().userData.userid;
-            actionBeanHold.actionType = 4;
+            actionBeanHold.actionType = ActionTypeNo.BUY_RESOURCE;
             actionBeanHold.castoff = payResources;
             actionBeanHold.resource = new List<int>() { buyResource };
             if (GameSettingControl.Instance().mode == GameMode.Online)
             {
                 Dictionary<string, object> action = new Dictionary<string, object>();
-                action.Add("code", 301);
+                action.Add("code", Contans.ROOM_SYN_MESSAGE);
                 action.Add("body", JsonMapper.ToJson(actionBeanHold));
                 NetManager.Instance().SendMsgByRoom(JsonMapper.ToJson(action));
             }
@@ -701,12 +701,12 @@ namespace CatanIsland
 
             actionBeanHold = new PlayerActionBean();
             actionBeanHold.playerId = NetManager.Instance().userData.userid;
-            actionBeanHold.actionType = 9;
+            actionBeanHold.actionType = ActionTypeNo.PROPERTY_CARD;
             actionBeanHold.cardIndex = cardIndex;
             if (GameSettingControl.Instance().mode == GameMode.Online)
             {
                 Dictionary<string, object> action = new Dictionary<string, object>();
-                action.Add("code", 301);
+                action.Add("code", Contans.ROOM_SYN_MESSAGE);
                 action.Add("body", JsonMapper.ToJson(actionBeanHold));
                 NetManager.Instance().SendMsgByRoom(JsonMapper.ToJson(action));
             }
@@ -730,7 +730,7 @@ namespace CatanIsland
                     if (GameSettingControl.Instance().mode == GameMode.Online)
                     {
                         Dictionary<string, object> action = new Dictionary<string, object>();
-                        action.Add("code", 301);
+                        action.Add("code", Contans.ROOM_SYN_MESSAGE);
                         action.Add("body", JsonMapper.ToJson(actionBeanHold));
                         NetManager.Instance().SendMsgByRoom(JsonMapper.ToJson(action));
                     }
@@ -746,7 +746,7 @@ namespace CatanIsland
                     if (GameSettingControl.Instance().mode == GameMode.Online)
                     {
                         Dictionary<string, object> action = new Dictionary<string, object>();
-                        action.Add("code", 301);
+                        action.Add("code", Contans.ROOM_SYN_MESSAGE);
                         action.Add("body", JsonMapper.ToJson(actionBeanHold));
                         NetManager.Instance().SendMsgByRoom(JsonMapper.ToJson(action));
                     }
@@ -770,7 +770,7 @@ namespace CatanIsland
                     if (GameSettingControl.Instance().mode == GameMode.Online)
                     {
                         Dictionary<string, object> action = new Dictionary<string, object>();
-                        action.Add("code", 301);
+                        action.Add("code", Contans.ROOM_SYN_MESSAGE);
                         action.Add("body", JsonMapper.ToJson(actionBeanHold));
                         NetManager.Instance().SendMsgByRoom(JsonMapper.ToJson(action));
                     }
