@@ -89,8 +89,8 @@ public static class CatanScene
         gc.audioPlayer.sounds = clips.ToArray();
     }
 
-    // The map in world units: hexes in rows of 3,4,5,4,3; vertices and roads numbered as DESIGN.md "The board" says
-    // (by height top to bottom, then left to right), so positions agree with MapPropertys.
+    // The map in world units: hexes in rows of 3,4,5,4,3; vertices and roads numbered as MapPropertys numbers them
+    // (by height top to bottom, then left to right), so positions agree with its tables.
     static void BuildBoard(GameControl gc, Transform board)
     {
         List<Vector3> hexes = new List<Vector3>();

@@ -116,7 +116,7 @@ public abstract class AlvaraBaseMaster
         {
             mainThreadSynContext = SynchronizationContext.Current;
         }
-        new Thread((ThreadStart)delegate
+        new Thread(() =>
         {
             Thread.Sleep(delay * 1000);
             if (mainThreadSynContext != null)
