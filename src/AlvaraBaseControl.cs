@@ -73,7 +73,6 @@ public class AlvaraBaseControl : MonoBehaviour
 		// pixels around the press point.
 		int tolerance = (int)Math.Ceiling(Screen.dpi / 160f) * 2;
 		if (((PointerEventData)eventData).position.x >= touchDownPosition.x - tolerance && ((PointerEventData)eventData).position.x <= touchDownPosition.x + tolerance && ((PointerEventData)eventData).position.y >= touchDownPosition.y - tolerance && ((PointerEventData)eventData).position.y <= touchDownPosition.y + tolerance)
-
 		{
 			Touch_Click(eventData);
 			hasDrag = false;

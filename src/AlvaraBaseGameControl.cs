@@ -517,7 +517,6 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
         dictionary.Add("code", 126);
         dictionary.Add("body", NetManager.Instance().userData.userid.ToString());
         NetManager.Instance().SendMsgByRoom(JsonMapper.ToJson(dictionary));
-
     }
 
     public void Btn_Chat_Click()
@@ -808,7 +807,6 @@ public abstract class AlvaraBaseGameControl : MonoBehaviour
         {
             // Shrinks the root by 8% on devices that CommonFunc reports as iPhone X.
             aimTransform.localScale *= 0.92f;
-
         }
     }
 }

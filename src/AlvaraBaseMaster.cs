@@ -74,7 +74,6 @@ public abstract class AlvaraBaseMaster
                         {
                             leftTime = 0;
                             timer.Change(Timeout.Infinite, 0);
-
                             isTimeOut = true;
                             AutoAction();
                         }
@@ -87,7 +86,6 @@ public abstract class AlvaraBaseMaster
                     {
                         leftTime = 0;
                         timer.Change(Timeout.Infinite, 0);
-
                         isTimeOut = true;
                         AutoAction();
                     }
@@ -105,7 +103,6 @@ public abstract class AlvaraBaseMaster
         if (timer != null)
         {
             timer.Change(Timeout.Infinite, 0);
-
         }
     }
 
@@ -170,7 +167,6 @@ public abstract class AlvaraBaseMaster
         if (timer != null)
         {
             timer.Change(Timeout.Infinite, 0);
-
             timer.Dispose();
             timer = null;
         }

@@ -55,8 +55,7 @@ public abstract class AlvaraBasePlayerControl : MonoBehaviour
 
         if (!playerData.skinUrlList[0].Equals(playerBean.skinUrlList[0]))
         {
-            image_skin.GetComponent<AsyncImageDownload>()
-.SetAsyncImage(playerData.skinUrlList[0], image_skin);
+            image_skin.GetComponent<AsyncImageDownload>().SetAsyncImage(playerData.skinUrlList[0], image_skin);
         }
         playerBean.skinUrlList = playerData.skinUrlList;
 
